@@ -1,0 +1,14 @@
+namespace Server.Client.Models
+{
+    /// <summary>
+    /// Five independent yes/no flags, all unchecked when a new instance is created.
+    /// </summary>
+    public class DummyQualityControlModel
+    {
+        public bool Parameter1 { get; set; } = false;
+        public bool Parameter2 { get; set; } = false;
+        public bool Parameter3 { get; set; } = false;
+        public bool Parameter4 { get; set; } = false;
+        public bool Parameter5 { get; set; } = false;
+    }
+}

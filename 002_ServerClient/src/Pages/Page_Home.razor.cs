@@ -1,0 +1,180 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using MudBlazor;
+using System.Linq;
+using Server.Client.Components.Dialogs;
+using Server.Client.Pages.ProductionRun_;
+using Server.Client.Pages.ProductionRun_.Execution_;
+using Server.Client.Pages.ProductionRun_.Dispatching_;
+using Server.Client.Pages.Shipment_;
+using Server.Client.Pages.Return_;
+using Shared.Common.Entities;
+using Shared.Common.Filters;
+using Shared.Interfaces;
+using Microsoft.JSInterop;
+using Server.Client.Extensions;
+using Server.Client.Pages.Return_.GT_;
+
+namespace Server.Client.Pages
+{
+    [Route("/")]
+    public partial class Home
+    {
+        [CascadingParameter(Name = "ChangeLoaderVisibility")]
+        public Action<bool>? ChangeLoaderVisibility { get; set; }
+        private bool isLoading = false;
+
+        [CascadingParameter(Name = "OnTerminalSettingsClick")] public required EventCallback<MouseEventArgs> OnTerminalSettingsClick { get; set; }
+
+        [Inject] private ISnackbar snackbar { get; set; } = null!;
+        [Inject] private IProductionRunService ProductionRunService { get; set; } = null!;
+        [Inject] private IDialogService DialogService { get; set; } = null!;
+        [Inject] private IJSRuntime JSRuntime {  get; set; }= null!;
+        [Inject] private ITerminalService terminalService { get; set; } = null!;
+        [Inject] private IOfflineShipmentService OfflineShipmentService { get; set; } = null!;
+        [Inject] private IDocumentStatusService DocumentStatusService { get; set; } = null!;
+        [Inject] private IDocumentTypeService DocumentTypeService { get; set; } = null!;
+        [Inject] private IDocumentService DocumentService { get; set; } = null!;
+        [Inject] private IDiagnosticsService DiagnosticsService { get; set; } = null!;
+        [Inject] private NavigationManager NavigationManager { get; set; } = null!;
+
+        /// <summary>
+        /// These counts stay 0 until their request completes, and they are set only once, during
+        /// initialization.
+        /// </summary>
+        private int numInTransitGTs = 0;
+        private int numOpenGTs = 0;
+        private int numRMs = 0;
+        private int numEXs = 0;
+        private int numMSs = 0;
+        private int numPRs = 0;
+        private int numOEs = 0;
+        private async Task RefreshDataAsync()
+        {
+            // All seven counts are requested concurrently. Each task writes only its own field, so
+            // their completion order doesn't matter. An exception from any of them propagates out
+            // of WhenAll, so the hide steps in OnInitializedAsync run only when every count
+            // succeeds.
+            await Task.WhenAll(
+                RefreshOpenGTs(),
+                RefreshInTransitGTs(),
+                RefreshRMs(),
+                RefreshMSs(),
+                RefreshPRs(),
+                RefreshEXs(),
+                RefreshOEs());
+        }
+
+        /// <summary>
+        /// The loader is shown before any request starts and hidden only after every count has
+        /// arrived. Rendering between these points still shows the zero defaults.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            // Set loading state to true
+            isLoading = true;
+            // The null-forgiving operator assumes a parent cascades "ChangeLoaderVisibility".
+            // Without one, this throws before any data is fetched.
+            ChangeLoaderVisibility!.Invoke(true);
+            
+            await RefreshDataAsync();
+
+            Console.WriteLine("Home.OnInitializedAsync - Setting IsLoading=false");
+            // Set loading state to false when data is loaded
+            ChangeLoaderVisibility!.Invoke(false);
+            isLoading = false;
+        }
+
+        private async Task RefreshEXs()
+        {
+            // Only documents of this type with the open status are counted. The other
+            // open-document counts follow the same pattern with a different type id.
+            var documentFilter = new DocumentFilter()
+            {
+                DocumentTypeId = DocumentType.EXId,
+                DocumentStatusIds = [DocumentStatus.OpenId],
+            };
+            var totalItems = await DocumentService.GetCountAsync(documentFilter);
+
+            numEXs = totalItems;
+        }
+
+        /// <summary>
+        /// Same document type as RefreshOpenGTs but with the in-transit status, so the two GT
+        /// counts never overlap.
+        /// </summary>
+        private async Task RefreshInTransitGTs()
+        {
+            var documentFilter = new DocumentFilter()
+            {
+                DocumentTypeId = DocumentType.GTId,
+                DocumentStatusIds = [DocumentStatus.InTransitId],
+            };
+            var totalItems = await DocumentService.GetCountAsync(documentFilter);
+
+            numInTransitGTs = totalItems;
+        }
+
+        private async Task RefreshMSs()
+        {
+            var documentFilter = new DocumentFilter()
+            {
+                DocumentTypeId = DocumentType.MSId,
+                DocumentStatusIds = [DocumentStatus.OpenId],
+            };
+            var totalItems = await DocumentService.GetCountAsync(documentFilter);
+
+            numMSs = totalItems;
+        }
+
+        private async Task RefreshOEs()
+        {
+            // Only offline shipments in the GoodsReceipt status are counted. Other statuses are
+            // excluded.
+            var shipmentFilter = new OfflineShipmentFilter()
+            {
+                OfflineShipmentStatusCodes = [Shared.Common.Enums.OfflineShipmentStatusCode.GoodsReceipt],
+            };
+            var totalItems = await OfflineShipmentService.GetCountAsync(shipmentFilter);
+
+            numOEs = totalItems;
+        }
+
+        private async Task RefreshOpenGTs()
+        {
+            var documentFilter = new DocumentFilter()
+            {
+                DocumentTypeId = DocumentType.GTId,
+                DocumentStatusIds = [DocumentStatus.OpenId],
+            };
+            var totalItems = await DocumentService.GetCountAsync(documentFilter);
+
+            numOpenGTs = totalItems;
+        }
+
+        private async Task RefreshPRs()
+        {
+            var prodRuns = await ProductionRunService.GetUnfinishedAsync();
+
+            // This counts terminals, not runs. Each terminal with at least one unfinished run adds
+            // one. For example, five runs on terminals A, A, B, C, C give 3.
+            var prodRunGroups = prodRuns.GroupBy(x => x.TerminalId).ToList();
+
+            numPRs = prodRunGroups.Count();
+
+        }
+
+        private async Task RefreshRMs()
+        {
+            var documentFilter = new DocumentFilter()
+            {
+                DocumentTypeId = DocumentType.RMId,
+                DocumentStatusIds = [DocumentStatus.OpenId],
+            };
+            var totalItems = await DocumentService.GetCountAsync(documentFilter);
+
+            numRMs = totalItems;
+        }
+
+    }
+}
