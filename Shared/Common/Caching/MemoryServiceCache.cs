@@ -1,0 +1,6 @@
+namespace Shared.Common.Caching
+{
+    public class MemoryServiceCache : IServiceCache
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Common.Entities
+{
+    public class PackSpec
+    {
+        public Guid? Id { get; set; }
+        public string? Code { get; set; }
+        public string? Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Shared.Common.Entities
+{
+    public class Vehicle
+    {
+        public Guid? Id { get; set; }
+        public string? LicensePlate { get; set; }
+    }
+}

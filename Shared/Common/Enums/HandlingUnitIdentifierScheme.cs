@@ -1,0 +1,7 @@
+namespace Shared.Common.Enums
+{
+    public enum HandlingUnitIdentifierScheme
+    {
+        Lpn = 0, Sscc = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Common.Enums
+{
+    public enum OfflineShipmentStatusCode
+    {
+        Pda, Current, Previous, Detachment, CL, CA, GoodsReceipt
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Common.Filters
+{
+    public class CustomerFilter
+    {
+        public bool? HasPendingOrders { get; set; }
+    }
+}

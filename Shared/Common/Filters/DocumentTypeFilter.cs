@@ -1,0 +1,7 @@
+namespace Shared.Common.Filters
+{
+    public class DocumentTypeFilter
+    {
+        public bool? IsActive { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Shared.Common.Enums;
+
+namespace Shared.Common.Filters
+{
+    public class OfflineShipmentFilter
+    {
+        public List<OfflineShipmentStatusCode>? OfflineShipmentStatusCodes { get; set; }
+    }
+}

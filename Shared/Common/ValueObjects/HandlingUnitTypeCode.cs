@@ -1,0 +1,7 @@
+namespace Shared.Common.ValueObjects
+{
+    public static class HandlingUnitTypeCode
+    {
+        public const string PalletBox = "pallet-box";
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Events
+{
+    public enum DbEventType
+    {
+        Created,
+        Updated,
+        Deleted
+    }
+}

@@ -1,0 +1,9 @@
+using Shared.Common.Diagnostics;
+
+namespace Shared.Interfaces
+{
+    public interface IDiagnosticsService
+    {
+        Task LogPerfTraceAsync(PerfTrace.PerfTraceResult result);
+    }
+}

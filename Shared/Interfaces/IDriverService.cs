@@ -1,0 +1,9 @@
+using Shared.Common.Entities;
+
+namespace Shared.Interfaces
+{
+    public interface IDriverService
+    {
+        Task<List<Driver>> GetAllAsync();
+    }
+}

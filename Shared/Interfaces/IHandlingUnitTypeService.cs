@@ -1,0 +1,9 @@
+using Shared.Common.Entities;
+
+namespace Shared.Interfaces
+{
+    public interface IHandlingUnitTypeService
+    {
+        Task<List<HandlingUnitType>> GetAllAsync();
+    }
+}
