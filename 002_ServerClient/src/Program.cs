@@ -5,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using MudBlazor.Services;
 using MudExtensions.Services;
 using Reporting.Interfaces;
-using Server.Client.Hubs;
 using Server.Client.Lib;
 using Server.Client.Services;
 using Shared.Client.Interfaces;
@@ -26,6 +25,8 @@ namespace Server.Client
         {
             // Services must all be registered before Build; the container is fixed afterwards.
             WebAssemblyHostBuilder builder = WebAssemblyHostBuilder.CreateDefault(args);
+            builder.RootComponents.Add<App>("#app");
+            builder.RootComponents.Add<HeadOutlet>("head::after");
 
             #region Mud Blazor
 

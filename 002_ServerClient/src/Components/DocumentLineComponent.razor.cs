@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Shared.Common.Entities;
+using Shared.Common.ValueObjects;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 
@@ -14,6 +15,11 @@ namespace Server.Client.Components;
 public partial class DocumentLineComponent : ComponentBase
 {
     [Parameter] public required DocumentLineModel DocumentLine { get; set; }
+    /// <summary>
+    /// The document type's operation: shipments show the lot's own code, receipts the supplier's
+    /// lot code and the quantity edit button.
+    /// </summary>
+    [Parameter] public required OperationType OperationType { get; set; }
     [Parameter] public bool IsSelected { get; set; }
     [Parameter] public bool IsViewMode { get; set; }
     /// <summary>

@@ -221,7 +221,7 @@ public partial class OfflineShipmentLineComponent : ComponentBase
                 builder.AddComponentParameter(68, "Class", "p-1 ml-2 rounded-0");
                 // The lambda captures the loop variable, which in a C# foreach is a fresh variable
                 // per pass, so each button acts on its own allocation.
-                builder.AddComponentParameter(69, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => HandleEditAllocationButtonClick(args, offlineShipmentLineAllocation)));
+                builder.AddComponentParameter(69, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => HandleEditOfflineShipmentLineAllocationClick(offlineShipmentLineAllocation)));
                 builder.AddAttribute(70, "ChildContent", EditAllocationButtonContent);
                 builder.CloseComponent();
 
@@ -304,4 +304,20 @@ public partial class OfflineShipmentLineComponent : ComponentBase
     {
         await OnEditOfflineShipmentLineAllocationClick.InvokeAsync((OfflineShipmentLine, offlineShipmentLineAllocationModel));
     }
+
+    /// <summary>
+    /// Removes the allocation from this line, recalculates the line total and then tells the parent.
+    /// </summary>
+    private void HandleDeleteAllocationButtonClick(MouseEventArgs args, OfflineShipmentLineAllocationModel offlineShipmentLineAllocationModel)
+    {
+        OfflineShipmentLine.OfflineShipmentLineAllocations?.Remove(offlineShipmentLineAllocationModel);
+        OfflineShipmentLine.RecalculateQuantity();
+        OnOfflineShipmentLineAllocationDeleted?.Invoke(OfflineShipmentLine);
+    }
+
+    private static readonly RenderFragment AddAllocationButtonContent = builder => builder.AddMarkupContent(0, "<i class=\"fa-sharp fa-solid fa-plus\"></i>");
+
+    private static readonly RenderFragment EditAllocationButtonContent = builder => builder.AddMarkupContent(0, "<i class=\"fa-sharp fa-solid fa-pen\"></i>");
+
+    private static readonly RenderFragment DeleteAllocationButtonContent = builder => builder.AddMarkupContent(0, "<i class=\"fa-sharp fa-solid fa-trash\"></i>");
 }

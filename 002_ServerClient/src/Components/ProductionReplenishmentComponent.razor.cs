@@ -86,5 +86,20 @@ namespace Server.Client.Components
 
             builder.CloseElement();
         }
+
+        /// <summary>
+        /// Colour class of the stock/quantity figure: complete once the stock reaches the quantity,
+        /// partial while some stock has been moved, empty before any.
+        /// </summary>
+        private string GetStatusClass()
+        {
+            if (ProductionReplenishmentModel.Stock >= ProductionReplenishmentModel.Quantity)
+                return "status-complete";
+
+            if (ProductionReplenishmentModel.Stock > 0)
+                return "status-partial";
+
+            return "status-empty";
+        }
     }
 }

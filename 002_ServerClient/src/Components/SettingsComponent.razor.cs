@@ -5,7 +5,7 @@ using MudBlazor;
 
 namespace Server.Client.Components
 {
-    public class SettingsComponent : ComponentBase
+    public partial class SettingsComponent : ComponentBase
     {
         #region Properties
 

@@ -8,7 +8,7 @@ namespace Server.Client.Components
     /// <summary>
     /// Drop-down for choosing a printer, with printers listed under a header for each terminal.
     /// </summary>
-    public class TerminalPrinterSelect : ComponentBase
+    public partial class TerminalPrinterSelect : ComponentBase
     {
         #region Properties
 

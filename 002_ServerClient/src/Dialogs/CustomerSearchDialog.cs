@@ -7,7 +7,7 @@ using Shared.Interfaces;
 
 namespace Server.Client.Dialogs
 {
-    public class CustomerSearchDialog : ComponentBase
+    public partial class CustomerSearchDialog : ComponentBase
     {
         [CascadingParameter]
         private IMudDialogInstance MudDialog { get; set; }
@@ -65,5 +65,8 @@ namespace Server.Client.Dialogs
                 Items = result.Items
             };
         }
+
+        private void Submit() => MudDialog.Close(DialogResult.Ok(selectedCustomer));
+        private void Cancel() => MudDialog.Cancel();
     }
 }

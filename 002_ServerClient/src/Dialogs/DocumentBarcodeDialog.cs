@@ -7,7 +7,7 @@ using Shared.Interfaces;
 
 namespace Server.Client.Dialogs;
 
-public class DocumentBarcodeDialog : ComponentBase, IDisposable
+public partial class DocumentBarcodeDialog : ComponentBase, IDisposable
 {
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
 
@@ -67,6 +67,8 @@ public class DocumentBarcodeDialog : ComponentBase, IDisposable
             MudDialog.Close();
         }
     }
+
+    private void Cancel() => MudDialog.Cancel();
 
     public void Dispose()
     {

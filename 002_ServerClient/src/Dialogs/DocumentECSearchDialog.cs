@@ -8,7 +8,7 @@ using Shared.Interfaces;
 
 namespace Server.Client.Dialogs;
 
-public class DocumentECSearchDialog : ComponentBase
+public partial class DocumentECSearchDialog : ComponentBase
 {
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
     [Parameter] public Customer? Customer { get; set; }
@@ -56,4 +56,10 @@ public class DocumentECSearchDialog : ComponentBase
             })
         };
     }
+
+    /// <summary>
+    /// Returns the picked order as a Document, which the new-document page reads.
+    /// </summary>
+    private void Submit() => MudDialog.Close(DialogResult.Ok(selectedDocument?.GetEntity()));
+    private void Cancel() => MudDialog.Cancel();
 }

@@ -1,9 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
-using Shared.Behaviors;
 using Shared.Common.Entities;
-using Shared.Extensions;
 using Shared.Interfaces;
 using Shared.QR;
 using Shared.Services;
@@ -86,7 +84,7 @@ namespace Server.Client.Dialogs
 
                                     if (integratedDocument != null)
                                     {
-                                        snackbar.Add("Documento já integrado", Severity.Warning, options => options.ClearAfterNavigation = true);
+                                        snackbar.Add("Documento já integrado", Severity.Warning, options => options.CloseAfterNavigation = true);
                                     }
                                     else
                                     {
@@ -100,7 +98,7 @@ namespace Server.Client.Dialogs
                                     
                                     if (integratedDocument != null)
                                     {
-                                        snackbar.Add("Documento já integrado", Severity.Warning, options => options.ClearAfterNavigation = true);
+                                        snackbar.Add("Documento já integrado", Severity.Warning, options => options.CloseAfterNavigation = true);
                                     }
                                     else
                                     {
@@ -118,11 +116,13 @@ namespace Server.Client.Dialogs
             {
                 while(e.InnerException != null) e = e.InnerException;
                 
-                snackbar.Add($"Erro: {e.Message}", Severity.Error, options => options.ClearAfterNavigation = true);
+                snackbar.Add($"Erro: {e.Message}", Severity.Error, options => options.CloseAfterNavigation = true);
                 
                 // Any error closes the dialog right after the message is shown.
-                Close();
+                MudDialog?.Close();
             }
         }
+
+        public void Dispose() => LayoutService.OnTextInputAction -= HandleTextInputAction;
     }
 }

@@ -6,20 +6,14 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Server.Client.IndexedDb;
-using Shared.Client.Components;
 using Shared.Client.Extensions;
-using Shared.Client.Models;
 using Shared.Client.Services;
-using Shared.Client.Services.Client;
 using Shared.Common.Entities;
 using Shared.Common.Enums;
 using Shared.Common.Filters;
 using Shared.Common.Models;
-using Shared.Common.Services.Common;
 using Shared.Common.ValueObjects;
 using Shared.Util;
-using ClientCompanyService = Shared.Client.Services.Client.CompanyService;
 using Shared.Common.Validators;
 using Shared.Interfaces;
 using EggProductionSystem = Shared.Common.Entities.EggProductionSystem;
@@ -134,6 +128,10 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
                 // origin becomes null.
                 DocumentLineAllocation.ProductPackaging = ProductPackagings.FirstOrDefault(pp => pp.Id == DocumentLineAllocation.ProductPackaging.Id);
             }
+
+            // The model was built before these swaps, so it takes the swapped lot and packaging.
+            DocumentLineAllocationModel.Lot = DocumentLineAllocation.Lot;
+            DocumentLineAllocationModel.ProductPackaging = DocumentLineAllocation.ProductPackaging;
         }
         else
         {
@@ -427,9 +425,9 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
 
             // The quantity is only filled when it is still 0 and the count is positive, so a
             // quantity that is already set is never overwritten by a scan.
-            if (this.DocumentLineAllocation.Quantity == 0 && countFromGs1 is not null && countFromGs1 > 0)
+            if (this.DocumentLineAllocationModel.Quantity == 0 && countFromGs1 is not null && countFromGs1 > 0)
             {
-                this.DocumentLineAllocation.Quantity = countFromGs1.Value;
+                this.DocumentLineAllocationModel.Quantity = countFromGs1.Value;
             }
             
             // Without a lot, the quantity update alone still counts as handled, so the view is
@@ -492,4 +490,11 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
     {
         this.StateHasChanged();
     }
+
+    /// <summary>
+    /// Returns the allocation as edited in the dialog (a new entity built from the model).
+    /// </summary>
+    protected void Submit() => MudDialog.Close(DialogResult.Ok(DocumentLineAllocationModel.GetEntity()));
+
+    protected void Cancel() => MudDialog.Cancel();
 }

@@ -7,7 +7,7 @@ using Shared.Interfaces;
 
 namespace Server.Client.Dialogs;
 
-public class DocumentRMSearchDialog : ComponentBase
+public partial class DocumentRMSearchDialog : ComponentBase
 {
     [Inject] private ISeriesService SeriesService { get; set; }
     
@@ -55,7 +55,13 @@ public class DocumentRMSearchDialog : ComponentBase
         return new TableData<Shared.Common.Models.DocumentModel>()
         {
             TotalItems = totalItems,
-            Items = pageData.Select(d => d.Adapt<Shared.Common.Models.DocumentModel>())
+            Items = pageData.Select(d => new Shared.Common.Models.DocumentModel(d))
         };
     }
+
+    /// <summary>
+    /// Returns the picked document as a Document, which the new-document page reads.
+    /// </summary>
+    private void Submit() => MudDialog.Close(DialogResult.Ok(selectedDocument?.GetEntity()));
+    private void Cancel() => MudDialog.Cancel();
 }

@@ -1,14 +1,12 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Server.Client.Generics;
 using Shared.Common.Entities;
-using Shared.Common.ExtensionMethods;
 using Shared.Common.Validators;
 
 namespace Server.Client.Dialogs;
 
-public class NewEggProducerCodeDialog : ComponentBase
+public partial class NewEggProducerCodeDialog : ComponentBase
 {
     [Inject] private ISnackbar Snackbar { get; set; }
     

@@ -4,11 +4,9 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Shared.Client.Components;
 using Shared.Common;
 using Shared.Common.Entities;
 using Shared.Common.Enums;
-using Shared.Common.Events;
 using Shared.Common.Models;
 using Shared.Common.Validators;
 using Shared.Interfaces;
@@ -106,6 +104,15 @@ public partial class OfflineShipmentLineAllocationDetailDialog : ComponentBase
     }
     #endregion CRIAÇÃO DE NOVA ENTIDADE RELACIONADA
 
+    #region AÇÕES
+    /// <summary>
+    /// Closes with the edited allocation entity, which the caller reads as the dialog result.
+    /// </summary>
+    private void Submit() => MudDialog.Close(DialogResult.Ok(OfflineShipmentLineAllocationModel.GetEntity()));
+
+    private void Cancel() => MudDialog.Cancel();
+    #endregion AÇÕES
+
     #region MÉTODOS RENDERIZAÇÃO
     private void RenderUomOptions(RenderTreeBuilder builder)
     {
@@ -132,6 +139,10 @@ public partial class OfflineShipmentLineAllocationDetailDialog : ComponentBase
             CreateMudSelectItem(builder, 69, 70, productPackaging.GetEntity(), 71, RenderPackaging(productPackaging));
         }
     }
+
+    private static RenderFragment RenderUomOption(UomOption uomOption) => builder => builder.AddContent(0, uomOption.Uom?.Name);
+
+    private static RenderFragment RenderPackaging(ProductPackagingModel productPackaging) => builder => builder.AddContent(0, productPackaging.GetEntity().Name);
 
     /// <summary>
     /// Sequence numbers must stay constant for each call site so that render diffing matches items

@@ -8,7 +8,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace Server.Client.Dialogs;
 
-public class ProductionMovementDialog : ComponentBase
+public partial class ProductionMovementDialog : ComponentBase
 {
     #region PROPRIEDADES
 
@@ -63,6 +63,10 @@ public class ProductionMovementDialog : ComponentBase
             await QuantityField.BlurAsync();
         }
     }
+
+    private void Submit() => MudDialog.Close(DialogResult.Ok(Quantity));
+
+    private void Cancel() => MudDialog.Cancel();
     #endregion MÉTODOS
     #endregion METODOS
 }

@@ -11,4 +11,8 @@ public partial class QualityControlDialog : ComponentBase
 
     [Parameter]
     public DummyQualityControlModel DummyQualityControlModel { get; set; }
+
+    void Submit() => MudDialog.Close(DialogResult.Ok(DummyQualityControlModel));
+
+    void Cancel() => MudDialog.Cancel();
 }

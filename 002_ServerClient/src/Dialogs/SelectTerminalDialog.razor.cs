@@ -45,4 +45,8 @@ public partial class SelectTerminalDialog : ComponentBase
         // normal render cycle.
         StateHasChanged();
     }
+
+    private void OnTerminalChanged(EntitiesChangedEvent<Terminal, Guid> e) => InvokeAsync(RefreshTerminals);
+
+    private void Submit() => MudDialog.Close(DialogResult.Ok(selectedTerminal));
 }

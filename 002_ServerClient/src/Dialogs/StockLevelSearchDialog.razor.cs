@@ -1,13 +1,10 @@
 using CloneExtensions;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
-using Server.Client.Extensions;
 using Server.Client.Services;
 using Shared.Common;
 using Shared.Common.Entities;
-using Shared.DI;
 using Shared.Interfaces;
-using Shared.Extensions;
 using Shared.Common.Filters;
 using System.Runtime.InteropServices.JavaScript;
 using Shared.Common.Models;
@@ -69,4 +66,6 @@ public partial class StockLevelSearchDialog : ComponentBase
 		};
 	}
 
+    private void Submit() => MudDialog.Close(DialogResult.Ok(selectedStockLevel));
+    private void Cancel() => MudDialog.Cancel();
 }

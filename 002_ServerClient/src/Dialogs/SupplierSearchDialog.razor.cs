@@ -1,13 +1,10 @@
 using CloneExtensions;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
-using Server.Client.Extensions;
 using Server.Client.Services;
 using Shared.Common;
 using Shared.Common.Entities;
-using Shared.DI;
 using Shared.Interfaces;
-using Shared.Extensions;
 using Shared.Common.Filters;
 using System.Runtime.InteropServices.JavaScript;
 
@@ -81,4 +78,7 @@ public partial class SupplierSearchDialog : ComponentBase
             await _table.ReloadServerData();
         }
     }
+
+    private void Submit() => MudDialog.Close(DialogResult.Ok(selectedSupplier));
+    private void Cancel() => MudDialog.Cancel();
 }

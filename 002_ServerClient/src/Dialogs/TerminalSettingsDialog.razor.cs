@@ -210,7 +210,7 @@ namespace Server.Client.Dialogs
                     // shown and the dialog stays open so the user can retry.
                     await TerminalService.SaveAsync(terminal);
                     Snackbar.Add("Registo Atualizado!", Severity.Success);
-                    MudDialog.Close();
+                    MudDialog.Close(DialogResult.Ok(terminal));
                 }
                 catch (Exception ex)
                 {

@@ -9,7 +9,6 @@ using Server.Client.Services;
 using Shared.Client.Interfaces;
 using Shared.Client.Services;
 using Shared.Common.Entities;
-using Shared.Common.Exceptions;
 using Shared.Common.Models;
 using Shared.Events;
 using Shared.Events.Interfaces;
@@ -181,6 +180,7 @@ namespace Server.Client.Layout {
             {
                 isConnected = false;
             }
+            await layoutService.SetConnectedAsync(isConnected);
             StateHasChanged();
             await Task.CompletedTask;
         }
@@ -221,9 +221,38 @@ namespace Server.Client.Layout {
             var uri = new Uri(NavigationManager.Uri);
             EntityEventStore.RegisterHandler<EntityChangedEvent<Terminal, Guid>>(OnTerminalChanged);
             layoutService.OnStateChanged += HandleStateChanged;
+            layoutService.OnLayoutChanged += () => InvokeAsync(StateHasChanged);
             var terminalId = await localStorage.GetItemAsync<Guid?>("terminalId");
             await Connect(uri.Host,  uri.Port, terminalId);
         }
+
+        Action<bool>? _changeLoaderVisibility;
+        Action<bool> ChangeLoaderVisibility => _changeLoaderVisibility ??= visible =>
+        {
+            LoaderVisible = visible;
+            InvokeAsync(StateHasChanged);
+        };
+
+        async Task OnConnected()
+        {
+            await RunLogic();
+            await layoutService.SetConnectedAsync(true);
+            await InvokeAsync(StateHasChanged);
+        }
+
+        void OnTerminalChanged(EntityChangedEvent<Terminal, Guid> e)
+        {
+            if (CurrentTerminal != null && e.Id == CurrentTerminal.Id)
+                InvokeAsync(RefreshCurrentTerminal);
+        }
+
+        /// <summary>Called by the global key listener with the text typed before Enter.</summary>
+        [JSInvokable]
+        public void OnTextInput(string text) => layoutService.RaiseTextInput(text);
+
+        /// <summary>Called by the page script when the app becomes visible again.</summary>
+        [JSInvokable]
+        public void OnAppResumed() => layoutService.RaiseStateChanged();
 
         async Task RefreshCurrentTerminal()
         {

@@ -11,6 +11,11 @@ namespace Server.Client.Lib
         private IJSRuntime _jsRuntime;
         private IJSObjectReference _jsGS1Encoder;
 
+        public JsGS1Encoder(IJSRuntime jsRuntime)
+        {
+            _jsRuntime = jsRuntime;
+        }
+
         public async Task<string[]> GetHRI()
         {
             return await _jsGS1Encoder.InvokeAsync<string[]>("getHRI");
@@ -79,6 +84,24 @@ namespace Server.Client.Lib
             }
 
             return [];
+        }
+
+        /// <summary>
+        /// Reads HRI lines such as "(01) 09521234543213" into a map from AI to value; lines
+        /// without an AI in brackets are skipped.
+        /// </summary>
+        private static Dictionary<string, string> ParseHri(string[] hri)
+        {
+            var result = new Dictionary<string, string>();
+            foreach (var line in hri)
+            {
+                var close = line.IndexOf(')');
+                if (line.StartsWith('(') && close > 1)
+                {
+                    result[line[1..close]] = line[(close + 1)..].Trim();
+                }
+            }
+            return result;
         }
 
         public async Task<bool> TrySetAiDataStr(string dataStr)

@@ -10,5 +10,9 @@ namespace Server.Client.Models
         public bool Parameter3 { get; set; } = false;
         public bool Parameter4 { get; set; } = false;
         public bool Parameter5 { get; set; } = false;
+        /// <summary>
+        /// The overall outcome the document line shows (green when true), beside the five flags.
+        /// </summary>
+        public bool CanRainy { get; set; } = false;
     }
 }

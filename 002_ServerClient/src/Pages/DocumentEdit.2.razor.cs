@@ -4,21 +4,19 @@ using Microsoft.JSInterop;
 using MudBlazor;
 using Server.Client.Dialogs;
 using Server.Client.Services;
-using Shared.Client.Stores;
 using Shared.Common;
 using Shared.Common.Entities;
 using Shared.Common.Enums;
 using Shared.Common.Filters;
 using Shared.Common.Models;
 using Shared.Common.ValueObjects;
-using Shared.DI;
+using Shared.Events;
 
 namespace Server.Client.Pages;
 
-[Route("/Documents/{DocTypeCode}/{Barcode}")]
 public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 {
-    private async Task ShowProductSearchDialog()
+    private async Task AddProduct()
     {
         List<Guid>? productTypeIds = null;
         bool showHasStockFilter = false;
@@ -38,7 +36,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                 {
                     productTypeIds = documentModel.Supplier.SupplierProductTypes
                         .Where(x => x.CanBePurchased)
-                        .Select(x => x.ProductTypeId)
+                        .Select(x => x.ProductTypeId!.Value)
                         .ToList();
                 }
             }
@@ -79,7 +77,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 
             // A cancelled dialog gives no Product, and then nothing is loaded.
             if (result != null && result.Data != null
-                && (result.Data as Product) is Product product)
+                && (result.Data as ProductModel) is ProductModel product)
             {
                 await LoadProductAsync(product.Id!.Value);
             }
@@ -139,12 +137,25 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         return await LotService.FindByIdAsync(lotId);
     }
 
+    /// <summary>
+    /// The lot is created as above and then carries the supplier's lot code (e.g. the batch read
+    /// from a GS1 label); the code reaches the server with the next document save.
+    /// </summary>
+    private async Task<Lot> CreateLotForProduct(Product product, string? supplierLotCode)
+    {
+        var lot = await CreateLotForProduct(product.Id!.Value);
+        lot.SupplierLotCode = supplierLotCode ?? string.Empty;
+        return lot;
+    }
+
     public async ValueTask DisposeAsync()
     {
         // Handlers are detached first so no input or reconnect event reaches a page that is being
         // disposed.
         LayoutService.OnTextInputAction -= HandleTextInputAction;
         LayoutService.Connected -= RenewDocumenLease;
+        EntityEventStore.UnregisterHandler<EntityUpdatedEvent<Document, Guid>>(OnDocumentUpdatedAsync);
+        EntityEventStore.UnregisterHandler<EntitiesChangedEvent<Supplier, Guid>>(OnSupplierUpsertedAsync);
 
         // The timer is stopped before the lease is released, so it cannot renew the lease
         // afterwards.
@@ -160,7 +171,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         }
     }
 
-    private async Task LoadProductAsync(DocumentLineModel documentLineModel)
+    private async Task HandleAddDocumentLineAllocationClick(DocumentLineModel documentLineModel)
     {
         if (documentLineModel.Product is not null)
         {
@@ -170,7 +181,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                 {
                     Product = documentLineModel.Product.GetEntity(),
                     UOM = documentLineModel.UOM,
-                    Lot = CreateLotForProduct(documentLineModel.Product.GetEntity(), null)
+                    Lot = await CreateLotForProduct(documentLineModel.Product.GetEntity(), null)
                 }, documentLineModel.GetEntity());
 
                 if (documentLineAllocation is not null)

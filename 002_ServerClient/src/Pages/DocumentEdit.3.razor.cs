@@ -5,18 +5,11 @@ using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Server.Client.Common;
-using Server.Client.Components.Dialogs;
-using Server.Client.Components.Sidebar;
-using Server.Client.Extensions;
 using Server.Client.Services;
 using Shared.Client.Services;
 using Shared.Common.Entities;
-using Shared.Common.Extensions;
 using Shared.Common.Models;
-using Shared.Common.Options;
 using Shared.Common.ValueObjects;
-using Shared.Enums;
 using Shared.Events;
 using Shared.Services;
 using Shared.Util;
@@ -28,7 +21,6 @@ using System.Web;
 using Document = Shared.Common.Entities.Document;
 using Location = Shared.Common.Entities.Location;
 using Severity = MudBlazor.Severity;
-using UnitOfMeasure = Shared.Common.Entities.UnitOfMeasure;
 
 namespace Server.Client.Pages;
 
@@ -86,7 +78,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
     /// async void, because it is used as a scan callback; exceptions thrown here are not returned
     /// to any caller.
     /// </summary>
-    private async void InternalBarcodeReader(string text)
+    private async void HandleTextInputAction(string text)
     {
         if (isViewMode)
         {
@@ -107,6 +99,13 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             }
         }
     }
+
+    /// <summary>
+    /// Scans and searches name the product first and its packaging second; without a quantity one
+    /// unit is proposed.
+    /// </summary>
+    private Task LoadProductAsync(Guid productId, Guid? productPackagingId = null, Lot? lot = null, HandlingUnit? originHandlingUnit = null, decimal quantity = 1, bool confirm = true)
+        => AddNewDocumentLineAllocation(productId, lot, originHandlingUnit, productPackagingId, quantity, confirm);
 
     private async Task AddNewDocumentLineAllocation(Guid productId, Lot? lot, HandlingUnit? originHandlingUnit, Guid? productPackagingId, decimal quantity, bool confirm = true)
     {
@@ -174,7 +173,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         // null lot.
         if (!_offlineMode && selectedProductModel.StockTrackingType.Code == "lot" && lot == null)
         {
-            lot = CreateLotForProduct(selectedProductModel.GetEntity(), null);
+            lot = await CreateLotForProduct(selectedProductModel.GetEntity(), null);
         }
 
         ProductPackagingModel? productPackaging = null;
@@ -233,7 +232,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         }
     }
 
-    private async Task AddNewDestinationHandlingUnit((DocumentLineModel, DocumentLineAllocationModel) data)
+    private async Task HandleDuplicateDocumentLineAllocationClick((DocumentLineModel, DocumentLineAllocationModel) data)
     {
         var documentLine = data.Item1;
         var documentLineAllocation = data.Item2;
@@ -284,7 +283,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         }
     }
 
-    private async Task CallDetail((DocumentLineModel, DocumentLineAllocationModel) data)
+    private async Task HandleEditDocumentLineAllocationClick((DocumentLineModel, DocumentLineAllocationModel) data)
     {
         var documentLine = data.Item1;
         var documentLineAllocation = data.Item2;

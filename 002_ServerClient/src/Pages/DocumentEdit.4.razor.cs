@@ -1,17 +1,14 @@
-using CodeBeam.MudBlazor.Extensions.Components;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
-using Server.Client.Components.Common;
 using Server.Client.Layout;
 using Server.Client.Services;
-using Server.Client.Stores;
 using Shared.Client.Extensions;
 using Shared.Client.Services;
 using Shared.Common;
 using Shared.Common.Diagnostics;
 using Shared.Common.Entities;
+using Shared.Common.Validators;
 using Shared.Common.ValueObjects;
-using Shared.DI;
 using Shared.Events;
 
 using Color = MudBlazor.Color;
@@ -56,6 +53,8 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 
 		await this.BarcodeProcessor.InitializeAsync();
 		this._company = await this.CompanyService.GetAsync();
+		// The validator is built in online mode unless the page is offline.
+		this._documentValidator = new DocumentValidator(this._offlineMode == false);
 
 		await Task.WhenAll(
 			this.RefreshDocumentTypes(),
@@ -68,12 +67,15 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 		await this.LoadDocumentAsync(this.Barcode);
 
 		// The lease lookup dereferences the loaded document's Id, so it must run after
-		// LoadDocumentAsync has set documentModel.
+		// LoadDocumentAsync has set documentModel. A lease this terminal still holds (e.g. after a
+		// reload) does not lock it out.
 		var existingLease = await this.DocumentLeaseStore.FindByDocumentIdAsync(this.documentModel.Id!.Value);
-		if (existingLease is not null)
+		if (existingLease is not null && existingLease.TerminalId != this.CurrentTerminal.Id)
 			this.documentModel.IsLocked = true;
 
-		if (this.isViewMode)
+		// View mode when another terminal holds the document or its status cannot be saved;
+		// otherwise the lease is taken here.
+		if (this.documentModel.IsLocked || !this.documentModel.DocumentStatus.IsSavable())
 		{
 			this.EntityEventStore.RegisterHandler<EntityUpdatedEvent<Document, Guid>>(this.OnDocumentUpdatedAsync);
 		}
@@ -100,13 +102,13 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 		this.ChangeLoaderVisibility(false);
 	}
 
-	private async Task DoPhysicalAllocateAsync()
+	private async Task PackLines()
 	{
 		using var busy = this.LayoutService.BeginBusy();
 
 
 		var linesToAllocate = this.documentModel.DocumentLines
-			.SelectMany(dl => dl.DocumentLinesAllocation)
+			.SelectMany(dl => dl.DocumentLineAllocations)
 			.Where(a => a.DestinationHandlingUnitId is null && a.IsLocked == false)
 			.ToList();
 
@@ -120,10 +122,10 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 		// is always null after the filter above, so both give one new unit per source.
 		var groups = this.documentModel.DocumentType.OperationType == OperationType.Outgoing
 			? linesToAllocate
-				.GroupBy(a => a.SourceHandlingUnitId)
+				.GroupBy(a => a.OriginHandlingUnit?.Id)
 				.Select(g => g.ToList())
 			: linesToAllocate
-				.GroupBy(a => new { Source = a.SourceHandlingUnitId, Destination = a.DestinationHandlingUnitId })
+				.GroupBy(a => new { Source = a.OriginHandlingUnit?.Id, Destination = a.DestinationHandlingUnitId })
 				.Select(g => g.ToList());
 
 		var newHuGuids = new List<Guid>();

@@ -5,38 +5,25 @@ using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Microsoft.AspNetCore.Components.WebAssembly.Http;
 using Microsoft.JSInterop;
 using MudBlazor; 
-using Server.Client.CopyServices;
 using Server.Client.Models;
 using Server.Client.Services;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.Extensions.Caching.Memory;
-using Server.Client.Services.ModuleSettingsRecords;
 using Shared.Client.Interfaces;
 using Shared.Client.Services;
-using Shared.Common.Dialogs;
 using Shared.Common.Models;
 using Shared.Common.Entities;
-using Shared.Common.Extensions;
-using Shared.Common.Util;
 using Shared.Common.ValueObjects;
-using Shared.Common.Dtos;
 using Shared.Interfaces;
 using Shared.Services;
 using Shared.Common.Filters;
 using Shared.Util;
-using Reporting.ViewModels;
-using Reporting.Models;
-using Shared.MaterialProductionModule.Dtos;
-using Server.Client.Pages.Config.DocumentType.Dialogs;
 using Shared.Client.Extensions;
-using Shared.Multimedia.Services.Interfaces;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Reflection.PortableExecutable;
-using Shared.Common.Models.Dtos;
-using Shared.DocumentPlugin;
 using Shared.Common.Diagnostics;
 using System.Diagnostics;
 
@@ -233,12 +220,12 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                         var lots = await this.LotService.GetAllAsync(null, filter);
                         if (lots.Count == 0)
                         {
-                            // In offline mode an unknown lot is created locally from the
+                            // In offline mode an unknown lot is created from the
                             // best-before date, so scanning can go on. The list then holds one lot
                             // and passes the count checks.
                             if (this._offlineMode)
                             {
-                                lots.Add(await CreateOfflineProductionLot(parseResult.ProductId.Value, parseResult.DraralixBoxQrData.BestBeforeDate));
+                                lots.Add(await CreateLotForProduct(parseResult.ProductId.Value, parseResult.DraralixBoxQrData.BestBeforeDate));
                             }
                             else
                             {
@@ -306,7 +293,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                     // The lot comes from CreateLotForProduct on the scanned batch, not from a
                     // LotService lookup as on the origin-stock path. Packaging is always null
                     // here.
-                    await this.LoadProductAsync(parseResult.ProductId.Value, null, this.CreateLotForProduct(product, parseResult.Gs1Data.BatchOrLot), null, quantityToLoad);
+                    await this.LoadProductAsync(parseResult.ProductId.Value, null, await this.CreateLotForProduct(product, parseResult.Gs1Data.BatchOrLot), null, quantityToLoad);
                     this.StateHasChanged();
                     return true;
                 }

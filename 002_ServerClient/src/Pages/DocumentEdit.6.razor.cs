@@ -3,6 +3,7 @@ using MudBlazor;
 using Shared.Common.Entities;
 using Shared.Common.Models;
 using Shared.Common.ValueObjects;
+using Shared.Events;
 using Shared.Util;
 using System.Threading.Tasks;
 
@@ -10,7 +11,7 @@ namespace Server.Client.Pages;
 
 public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 {
-    async Task LoadDocumentStatus()
+    async Task RefreshDocumentStatuses()
     {
         var documentStatus = await DocumentStatusService.GetAllAsync();
         // First throws if the service does not return a status with this code, so each of the four
@@ -21,20 +22,20 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         inTransitDocumentStatus = documentStatus.First(x => x.Code == DocumentStatus.InTransit);
     }
 
-    async Task LoadDocumentType()
+    async Task RefreshDocumentTypes()
     {
         var documentType = await DocumentTypeService.GetAllAsync();
         // Throws if no type matches DocTypeCode.
         DocumentType = documentType.First(x => x.Code == DocTypeCode);
     }
 
-    async Task LoadHandlingUnitType()
+    async Task RefreshHandlingUnitTypes()
     {
         var handlingUnitTypes = await HandlingUnitTypeService.GetAllAsync();
         _palletHandlingUnitType = handlingUnitTypes.First(x => x.Code == HandlingUnitTypeCode.PalletBox);
     }
 
-    async Task LoadLotType()
+    async Task RefreshLotTypes()
     {
         LotTypes = await LotTypeService.GetAllAsync();
     }
@@ -51,7 +52,58 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         }
     }
 
-    async Task ObtainLock()
+    /// <summary>
+    /// View mode only: another terminal saved this document, so the page shows the stored version.
+    /// Updates of other documents are ignored.
+    /// </summary>
+    async void OnDocumentUpdatedAsync(EntityUpdatedEvent<Document, Guid> evt)
+    {
+        if (documentModel?.Id is null || evt.Entity?.Id != documentModel.Id)
+            return;
+
+        // async void: a failed reload is shown here, since no caller could catch it.
+        try
+        {
+            await InvokeAsync(async () =>
+            {
+                await LoadDocumentAsync(evt.Entity.Id!.Value, documentModel.IsLocked);
+                Snackbar.Add("Documento aberto foi atualizado", Severity.Warning, options =>
+                {
+                    options.VisibleStateDuration = 10000;
+                    options.ShowCloseIcon = true;
+                });
+            });
+        }
+        catch (Exception ex)
+        {
+            Snackbar.Add($"Erro interno: {ex.Message}", Severity.Error);
+        }
+    }
+
+    /// <summary>
+    /// A change to the document's supplier (e.g. a new egg producer site added from the allocation
+    /// dialog) reloads it, so the dialogs offer its current data.
+    /// </summary>
+    async void OnSupplierUpsertedAsync(EntitiesChangedEvent<Supplier, Guid> evt)
+    {
+        if (documentModel?.Supplier?.Id is not Guid supplierId || !evt.Ids.Contains(supplierId))
+            return;
+
+        try
+        {
+            await InvokeAsync(async () =>
+            {
+                await LoadSupplier();
+                StateHasChanged();
+            });
+        }
+        catch (Exception ex)
+        {
+            Snackbar.Add($"Erro interno: {ex.Message}", Severity.Error);
+        }
+    }
+
+    async Task RenewDocumenLease()
     {
         // Leases are only taken or renewed while connected; offline the page edits with no lease.
         if (LayoutService.IsConnected)

@@ -11,6 +11,7 @@ using Shared.Common.Enums;
 using Shared.Common.Filters;
 using Shared.Common.Models;
 using Shared.Common.ValueObjects;
+using Shared.Common.Validators;
 using Shared.Events;
 using Shared.Util;
 using static MudBlazor.CategoryTypes;
@@ -33,7 +34,7 @@ public partial class DocumentEdit {
 			// Works on a clone so that stamping status, locations and lot series below does not
 			// alter the model bound to the page. If validation or the save fails, the page still
 			// shows what the user entered.
-			var document = this.documentModel.GetEntity().CloneFactory();
+			var document = this.documentModel.GetEntity().GetClone();
 			if (newDocumentStatus != null) {
 				document.DocumentStatus = newDocumentStatus;
 				document.DocumentStatusId = newDocumentStatus.Id;
@@ -105,18 +106,49 @@ public partial class DocumentEdit {
 		}
 		return null;
 	}
-	private async Task SaveAsync() {
+	private async Task<Guid?> SaveAsync() {
 		var id = await this.SaveAsync(null);
 		if (id is not null)
 		{
 			// Reloads after a successful save so the page reflects the stored state rather than
 			// the local edits.
 			await LoadDocumentAsync(id.Value);
-			Snackbar.Add($"Documento Atualizado!", Severity.Success, options: s => { s.ShowCloseIcon = true; s.VisibleStateDuration = 2000; });
+			Snackbar.Add($"Documento Atualizado!", Severity.Success, configure: s => { s.ShowCloseIcon = true; s.VisibleStateDuration = 2000; });
 		}
+		return id;
 	}
 
-	private async Task<StockLevel?> SearchForProductAsync(Product product) {
+	/// <summary>
+	/// Shows every rule the header breaks; the document is saved only when there are none.
+	/// </summary>
+	private bool ValidateHeader(Document document) {
+		var result = _documentValidator!.Validate(document);
+		foreach (var error in result.Errors) {
+			Snackbar.Add(error.ErrorMessage, Severity.Error, options => { options.ShowCloseIcon = true; options.VisibleStateDuration = 10000; options.RequireInteraction = true; });
+		}
+		return result.IsValid;
+	}
+
+	/// <summary>
+	/// Every allocation must pass the allocation rules; the first one that fails is reported with
+	/// its product and stops the save.
+	/// </summary>
+	private bool ValidateLines(Document document) {
+		DocumentLineAllocationValidator allocationValidator = new();
+		foreach (var line in document.DocumentLines) {
+			foreach (var documentLineAllocation in line.DocumentLineAllocations ?? new List<DocumentLineAllocation>()) {
+				var result = allocationValidator.Validate(documentLineAllocation);
+				if (result.IsValid)
+					continue;
+
+				Snackbar.Add($"{line.Product?.Name ?? line.Description}: {result.Errors.First().ErrorMessage}", Severity.Error, options => { options.ShowCloseIcon = true; options.VisibleStateDuration = 10000; options.RequireInteraction = true; });
+				return false;
+			}
+		}
+		return true;
+	}
+
+	private async Task<StockLevel?> SearchStockLevel(Product product) {
 		// Stock is searched at the origin location, so nothing is offered until an origin is
 		// chosen.
 		if(documentModel.OriginLocation == null) {
@@ -137,10 +169,10 @@ public partial class DocumentEdit {
 
 		return data;
 	}
-	private async Task ShowCodeNotFoundAsync() {
+	private async Task ShowCodeNotFound() {
 		await ShowErrorWithSound("Codigo não encontrado");
 	}
-	private async Task<DocumentLineAllocation?> ShowDocumentLineAllocationDialogAsync (DocumentLine documentLine, DocumentLineAllocation documentLineAllocation) {
+	private async Task<DocumentLineAllocation?> ShowDocumentLineAllocationDetailDialog(DocumentLineAllocation documentLineAllocation, DocumentLine documentLine) {
 		DialogOptions dialogOptions = new DialogOptions { FullScreen = true };
 		var parameters = new DialogParameters<DocumentLineAllocationDetailDialog> 
 		{
@@ -168,23 +200,31 @@ public partial class DocumentEdit {
 		Snackbar.Add(message, Severity.Error, options => { options.ShowCloseIcon = true; options.VisibleStateDuration = 3000; });
 		await JSRuntime.InvokeVoidAsync("playAudio", "audio/training-program-incorrect2-88735.mp3");
 	}
-	private async Task<HandlingUnit?> CreateHandlingUnitAsync() {
+	/// <summary>
+	/// A new pallet unit; when a pack spec is given (duplicating an allocation) the new unit takes
+	/// the pack spec of the unit it copies.
+	/// </summary>
+	private async Task<HandlingUnit?> TryCreateHandlingUnitAsync(PackSpec? packSpec = null) {
 	var result = await Shared.Util.DocumentUtil.TryCreateHandlingUnitAsync(documentModel, _company, _palletHandlingUnitType.Id.Value, SequenceCounterService, HandlingUnitService);
 	if (!result.Ok) {
 		Snackbar.Add(result.FirstErrorMessage(), Severity.Error, options => { options.ShowCloseIcon = true; options.VisibleStateDuration = 5000; });
 		return null;
 	}
+	if (packSpec is not null) {
+		result.Value.PackSpec = packSpec;
+		result.Value.PackSpecId = packSpec.Id;
+	}
 	return result.Value;
 }
 	/// <summary>
-	/// Starts at 1. Returns null when the dialog is cancelled or returns something other than a
-	/// decimal.
+	/// Starts at the given quantity. Returns null when the dialog is cancelled or returns something
+	/// other than a decimal.
 	/// </summary>
-	private async Task<decimal?> ShowQuantityDialog() {
+	private async Task<decimal?> ShowQuantityDialog(decimal quantity) {
 		var dialogOptions = new DialogOptions { Position = DialogPosition.TopCenter };
 		var parameters = new DialogParameters<QuantityDialog>
 		{
-			{ x => x.Quantity, 1m }
+			{ x => x.Quantity, quantity }
 		};
 		var dlgRef = await DialogService.ShowAsync<QuantityDialog>(null, parameters, dialogOptions);
 		DialogResult? result = await dlgRef.Result;

@@ -1,17 +1,12 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Server.Client.Components.Tables;
-using Server.Client.Components.UI;
 using Server.Client.Services;
-using Shared.Client.Parameters;
 using Shared.Client.Services;
-using Shared.Common.Dtos.Print;
 using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Common.Models;
 using Shared.Common.ValueObjects;
-using Shared.Events.Messages;
 using Shared.Util;
 using System.Linq;
 
@@ -24,7 +19,7 @@ namespace Server.Client.Pages
         /// It is an int so that Interlocked.Exchange can swap it atomically.
         /// </summary>
         private int _isProcessingBarcode;
-        private async Task PrintDocumentAsync(Guid documentId)
+        private async Task TryPrintDocument(Guid documentId)
         {
             // The busy scope is disposed on every path, including after a caught exception.
             using (LayoutService.BeginBusy())
@@ -58,7 +53,7 @@ namespace Server.Client.Pages
             }
         }
 
-        private async Task PrintLabelHandlingUnit(HandlingUnit handlingUnit)
+        private async Task TryPrintHandlingUnit(HandlingUnit handlingUnit)
         {
             using (LayoutService.BeginBusy())
             {
@@ -139,7 +134,7 @@ namespace Server.Client.Pages
         /// Returns false without doing anything when another barcode is still in progress. That
         /// barcode is dropped, not queued, so only one scan is handled at a time.
         /// </summary>
-        async Task<bool> HandleBarcodeAsync(string barcode)
+        async Task<bool> TryProcessBarcodeAsync(string barcode)
         {
             // Evita processamento simultâneo de múltiplos códigos
             // (por exemplo: múltiplos POSTs ou eventos GOSs simultâneos)
@@ -156,68 +151,6 @@ namespace Server.Client.Pages
                 // dialog, cannot leave the flag stuck at 1 and block every later scan.
                 Volatile.Write(ref _isProcessingBarcode, 0);
             }
-        }
-
-        /// <summary>
-        /// Only lines whose product is tracked by "lot" take a barcode. For any other line, or when
-        /// no line is selected, this returns false and nothing changes.
-        /// </summary>
-        async Task<bool> ProcessBarcodeAsync(string barcodeText)
-        {
-            if (selectedLine is not null && selectedLine.Product is not null && selectedLine.Product.StockTrackingType.Code == "lot")
-            {
-                // An allocation whose lot already has this supplier lot code is reused, so
-                // scanning the same lot again adds to its quantity.
-                var documentLineAllocation = selectedLine.DocumentLineAllocations.FirstOrDefault(a => a.Lot?.SupplierLotCode == barcodeText);
-                if (documentLineAllocation is null)
-                {
-                    // When no allocation matches, the last one is reused if its lot code equals
-                    // the barcode or is blank. Otherwise a new allocation with quantity 0 is
-                    // appended.
-                    documentLineAllocation = selectedLine.DocumentLineAllocations.LastOrDefault();
-                    if (documentLineAllocation is not null && (documentLineAllocation.Lot?.SupplierLotCode == barcodeText || string.IsNullOrWhiteSpace(documentLineAllocation.Lot?.SupplierLotCode)))
-                    {
-                        // last is OK....
-                    }
-                    else
-                    {
-                        // need new
-                        documentLineAllocation = new DocumentLineAllocationModel { Product = selectedLine.Product, Quantity = 0, UOM = selectedLine.UOM };
-                        selectedLine.DocumentLineAllocations.Add(documentLineAllocation);
-                    }
-                }
-
-                // A lot is created only when the allocation has none, so an existing lot object is
-                // kept.
-                if (documentLineAllocation.Lot is null)
-                {
-                    documentLineAllocation.Lot = CreateLotForProduct(selectedLine.Product.GetEntity(), barcodeText);
-                }
-                // The supplier lot code is overwritten only while the lot has no Code of its own.
-                if (string.IsNullOrWhiteSpace(documentLineAllocation.Lot.Code))
-                {
-                    documentLineAllocation.Lot.SupplierLotCode = barcodeText;
-                }
-
-                // If the dialog returns null, the quantity stays 0. The sound still plays and the
-                // method still returns true, and any newly added allocation remains with quantity
-                // 0.
-                decimal quantity = 0;
-                var res = await ShowQuantityDialog(1);
-                if (res != null)
-                {
-                    quantity = res.Value;
-                }
-
-                await JSRuntime.InvokeVoidAsync("playAudio", "audio/ping-82822.mp3");
-                // Adds to the existing quantity: 5 already allocated plus 3 entered gives 8. The
-                // line total is recalculated afterwards, so it reflects this change.
-                documentLineAllocation.Quantity += quantity;
-                selectedLine.RecalculateQuantity();
-                StateHasChanged();
-                return true;
-            }
-            return false;
         }
 
         private async Task<Document?> FindForCurrentTerminal(Guid id)

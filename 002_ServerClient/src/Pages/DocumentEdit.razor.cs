@@ -1,5 +1,4 @@
 using CloneExtensions;
-using CodeBeam.MudBlazor.Extensions.Options;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -10,8 +9,6 @@ using Server.Client.Components;
 using Server.Client.Services;
 using Shared.Client.Services;
 using Shared.Common.Entities;
-using Shared.Common.Extensions;
-using Shared.Common.Messages;
 using Shared.Common.Models;
 using Shared.Common.Utils;
 using Shared.Common.ValueObjects;
@@ -90,6 +87,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
     DocumentStatus? finishedDocumentStatus;
     DocumentStatus? openDocumentStatus;
     DocumentStatus? inTransitDocumentStatus;
+    HandlingUnitType? _palletHandlingUnitType;
 
     List<EggProductionSystem> EggProductionSystems = [];
     List<LotType> LotTypes = [];
@@ -111,192 +109,8 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 
     bool _offlineMode { get; set; }
 
-    protected override async Task OnInitializedAsync()
-    {
-        try
-        {
-            // The loader stays visible and the page body is hidden until loading ends. The finally
-            // block below hides the loader on both success and failure.
-            isLoading = true;
-            ChangeLoaderVisibility?.Invoke(true);
-
-            _company = await CompanyService.Get();
-
-            // The validator is built in online mode unless the page is offline.
-            _documentValidator = new DocumentValidator(_offlineMode == false);
-
-            _ = await DocumentService.GetDocumentsConcurrentQueueAsync(null);
-
-            canceledDocumentStatus = await DocumentStatusService.GetByName(DocumentStatusEnum.Canceled);
-            finishedDocumentStatus = await DocumentStatusService.GetByName(DocumentStatusEnum.Finished);
-            inTransitDocumentStatus= await DocumentStatusService.GetByName(DocumentStatusEnum.InTransit);
-            openDocumentStatus= await DocumentStatusService.GetByName(DocumentStatusEnum.Open);
-            // The barcode type decides everything below: lease lookup, the branch taken, and how
-            // the document is matched.
-            var mappedBarcode = new Barcode(Barcode!, GetBarcodeType(Barcode!));
-
-            DocumentType = await DocumentTypeService.GetByName(DocTypeCode!);
-
-            // Stored leases are keyed per terminal code and document type id, so one terminal
-            // keeps at most one stored lease per document type. The store is read only for
-            // document barcodes on a known type.
-            var documentLeaseResult = DocumentType != null && CurrentTerminal != null && mappedBarcode.BarcodeType == BarcodeType.Document
-                    ? await DocumentLeaseStore.GetFromLocalStorage($"documentlease-{CurrentTerminal.Code}-{DocumentType.Id}")
-                    : null;
-
-            // Only active documents of the requested type are considered, both for lease matching
-            // and for lookup by code.
-            var documents = (await DocumentService.GetActiveDocuments()).Where(x => x.DocumentType.Id == DocumentType.Id).ToList();
-
-            documentLease = null;
-            // neradim pagal leases, bet pagal visus nebaigtus dokumentus. Ar rasti dokumenta jau neatsenaujinta Lease logika
-            if (mappedBarcode.BarcodeType is BarcodeType.Document)
-            {
-
-                // A lease stored on the terminal is reused only if an active document of this type
-                // has that code and is leased by the same terminal id. Otherwise the stored lease
-                // is ignored and a fresh lease may be created below.
-                if (documentLeaseResult is not null && documents.Where(y => y.DocumentLease?.TerminalId == documentLeaseResult.TerminalId).Any(x => x.Code == documentLeaseResult.DocumentCode))
-                {
-                    documentLease = documentLeaseResult;
-
-                    // Online, the document is fetched fresh by code and type name. Offline, it
-                    // comes from the active documents already loaded above.
-                    documentModel = !_offlineMode
-                        ? await DocumentService.GetByCodeAndByDocumentTypeName(mappedBarcode.Code, DocTypeCode!)
-                        : documents.FirstOrDefault(x => x.Code == mappedBarcode.Code);
-
-                    // Renewal starts without being awaited so the page can finish loading. It runs
-                    // only when a stored lease was matched, not when a new lease is built below.
-                    _ = dialogTimer();
-                }
-                else
-                {
-                    // In this branch the barcode is always a document barcode, so the first arm of
-                    // the choice applies.
-                    documentModel = mappedBarcode.BarcodeType == BarcodeType.Document
-                        ? documents.FirstOrDefault(x => x.Code == mappedBarcode.Code)
-                        : documents.FirstOrDefault(x => x.DocumentType.Name.ToLower().Equals(DocTypeCode!.ToLower()));
-
-                    // A new lease is offered only for a document whose status is savable.
-                    // Otherwise documentLease stays null and the page opens read-only.
-                    if (documentModel is not null && documentModel.DocumentStatus.IsSavable() == true)// jeigu sukuriam nauja (taip pat teoriskai gali buti atnaujinamas neuzbaigtas) dokumenta
-                    {
-                        // The lease starts with id 0, the current local time, and this terminal's
-                        // id. It is created only when the document type is also savable.
-                        documentLease = documentModel is not null && documentModel.DocumentType.IsSavable() == true && CurrentTerminal is not null
-                            ? new DocumentLease(0, documentModel.Code!, DateTime.Now, CurrentTerminal.Id, CurrentTerminal!, 5, documentModel.DocumentType.Id)
-                            : null;
-                    }
-                }
-            }
-            else
-            {
-                documentModel = mappedBarcode.BarcodeType == BarcodeType.Document
-                       ? documents.FirstOrDefault(x => x.Code == mappedBarcode.Code)
-                       : documents.FirstOrDefault(x => x.DocumentType.Name.ToLower().Equals(DocTypeCode!.ToLower()));
-                // For non-document barcodes, a lease whose expiration has passed is dropped and
-                // the document is saved without it. This way a stale lease does not keep the
-                // document held.
-                if(documentModel?.DocumentLease is not null && DateTime.Now > documentModel.DocumentLease.ExpirationDate)
-                {
-                    documentModel.DocumentLease = null;
-                    await DocumentService.UpdateDocument(documentModel.Id, documentModel);
-                }
-            }
-
-            DocumentType = await DocumentTypeService.GetByName(DocTypeCode);
-            var lotTypes = await LotTypeService.GetLotTypes();
-            EggProductionSystems = [.. await LotService.GetLotProductionSystems()];
-            // Lot types flagged as pallet or container are left out of the list.
-            LotTypes = [.. lotTypes.Where(x => x.PalletOrContainer!.Value == false)];
-
-            // Handling units of the type named "dėžutė" are excluded, compared in lower case. The
-            // rest are ordered by Position.
-            HandlingUnits =
-            [
-                .. (await HandlingUnitService.GetActiveHandlingUnits())
-                    .Where(x => x.HandlingUnitType.Name.ToLower() != "dėžutė")
-                    .OrderBy(x => x.Position)
-            ];
-        }
-        catch (Exception ex)
-        {
-            // The log entry carries the document type and code when a document was already loaded
-            // before the failure.
-            await DiagnosticsService.LogError("App", $"{ex.Message}\r\n{ex.StackTrace}\r\n{documentModel?.DocumentType.Name!} / {documentModel?.Code!}");
-            Snackbar.Add($"Įvyko klaida: {ex.Message}", Severity.Error, SO.ServeredSnackBar());
-        }
-        finally
-        {
-            ChangeLoaderVisibility?.Invoke(false);
-            isLoading = false;
-        }
-    }
-
-    /// <summary>
-    /// This flag is static, so it is shared by every instance of the page. Once any renewal fails,
-    /// no page renews again until the flag is reset.
-    /// </summary>
-    static bool hasConectError = false;
     System.Threading.Timer _timer;
-    private async Task dialogTimer()
-    {
-        try
-        {
-            // 20 seconds gives minutes = 0 and seconds = 20. The first tick therefore comes after
-            // 20 s, and after that the callback runs every 1000 ms.
-            var oneHour = TimeSpan.FromSeconds(20);
-
-            int minutes = (int)oneHour.TotalMinutes;
-            int seconds = oneHour.Seconds;
-
-            // async callback
-            _timer = new System.Threading.Timer(async _ =>
-            {
-                try
-                {
-                    // Renewal happens only while the lease belongs to the current terminal, the
-                    // network is reported available, and no earlier renewal failed.
-                    var condition = documentLease?.TerminalId == CurrentTerminal?.Id;
-                    if (condition && documentLease is not null &&
-                        TerminalService?.NetworkAvaliable == true && hasConectError == false)
-                    {
-                        // A failed local renewal sets the error flag, but the lease is still
-                        // written to the store on this tick.
-                        hasConectError = documentLease.TryRenewLease() == false;
-                        var documentLeaseResult = await DocumentLeaseStore!.Put(documentLease);
-                        // A non-null OperationResult marks a failed write. Setting the flag stops
-                        // all later ticks from renewing.
-                        if (documentLeaseResult.OperationResult is not null)
-                        {
-                            documentLeaseResult.OperationResult.SetStackTrace();
-                            hasConectError = true;
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    // The timer callback is async void. Errors are caught here so they are logged
-                    // and shown, and never escape the timer thread.
-                    await DiagnosticsService.LogError("App", $"{ex.Message}\r\n{ex.StackTrace}");
-                    Snackbar.Add($"Įvyko klaida: {ex.Message}", Severity.Error, SO.ServeredSnackBar());
-                }
-            }, null, TimeSpan.FromMinutes(minutes) + TimeSpan.FromSeconds(seconds), TimeSpan.FromMilliseconds(1000));
-        }
-        catch(Exception ex)
-        {
-            await DiagnosticsService.LogError("App", $"{ex.Message}\r\n{ex.StackTrace}");
-            Snackbar.Add($"Įvyko klaida: {ex.Message}", Severity.Error, SO.ServeredSnackBar());
-        }
-    }
-
     string OperationDescription => documentModel is not null ? LanguageHelper.SplitOperationDescription(documentModel.DocumentType.OperationType) : string.Empty;
-
-    #region barkodo nuskenavimas, sugeneruoto barkodo ismetimas
-    int _isProcessingBarcode;
-
-    #endregion
 
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
@@ -507,5 +321,130 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             __builder.CloseElement();
             __builder.CloseElement();
         }
+    }
+
+    void AddProductIcon(RenderTreeBuilder __builder)
+    {
+        __builder.AddMarkupContent(100, "<i class=\"fa-sharp fa-light fa-plus\"></i>");
+    }
+
+    void PackLinesIcon(RenderTreeBuilder __builder)
+    {
+        __builder.AddMarkupContent(107, "<i class=\"fa-sharp fa-light fa-pallet-boxes\"></i>");
+    }
+
+    void DeleteLineIcon(RenderTreeBuilder __builder)
+    {
+        __builder.AddMarkupContent(116, "<i class=\"fa-sharp fa-light fa-trash\"></i>");
+    }
+
+    /// <summary>
+    /// Shown in view mode too, so it holds only what leaves the document unchanged: reprinting the
+    /// latest pallet label.
+    /// </summary>
+    void DocumentActionButtons(RenderTreeBuilder __builder)
+    {
+        __builder.OpenComponent<MudButton>(122);
+        __builder.AddComponentParameter(123, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, PrintPalletLabelAsync));
+        __builder.AddComponentParameter(124, "Style", "background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
+        __builder.AddComponentParameter(125, "Class", "rounded-0");
+        __builder.AddAttribute(126, "ChildContent", (RenderFragment)(__builder2 =>
+        {
+            __builder2.AddMarkupContent(127, "<i class=\"fa-sharp fa-light fa-print\"></i>");
+        }));
+        __builder.CloseComponent();
+    }
+
+    /// <summary>
+    /// Save, and the menu of closing actions each terminal is allowed (finish, in transit, cancel).
+    /// </summary>
+    void EditActionButtons(RenderTreeBuilder __builder)
+    {
+        __builder.OpenComponent<MudButton>(155);
+        __builder.AddComponentParameter(156, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveAsync));
+        __builder.AddComponentParameter(157, "Style", "background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
+        __builder.AddComponentParameter(158, "Class", "rounded-0");
+        __builder.AddAttribute(159, "ChildContent", (RenderFragment)(__builder2 =>
+        {
+            __builder2.AddMarkupContent(160, "<i class=\"fa-sharp fa-light fa-floppy-disk\"></i>");
+        }));
+        __builder.CloseComponent();
+        if (ShowSaveAndClose || ShowSaveAndTransit || ShowCancelDocument)
+        {
+            __builder.OpenComponent<MudMenu>(161);
+            __builder.AddComponentParameter(162, "AnchorOrigin", Origin.TopRight);
+            __builder.AddComponentParameter(163, "TransformOrigin", Origin.BottomRight);
+            __builder.AddAttribute(164, "ActivatorContent", (RenderFragment)(__builder2 =>
+            {
+                __builder2.OpenComponent<MudButton>(165);
+                __builder2.AddComponentParameter(166, "Style", "background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
+                __builder2.AddComponentParameter(167, "Class", "rounded-0");
+                __builder2.AddAttribute(168, "ChildContent", (RenderFragment)(__builder3 =>
+                {
+                    __builder3.AddMarkupContent(169, "<i class=\"fa-sharp fa-light fa-ellipsis-vertical\"></i>");
+                }));
+                __builder2.CloseComponent();
+            }));
+            __builder.AddAttribute(170, "ChildContent", (RenderFragment)(__builder2 =>
+            {
+                if (ShowSaveAndClose)
+                {
+                    __builder2.OpenComponent<MudMenuItem>(171);
+                    __builder2.AddComponentParameter(172, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Finish));
+                    __builder2.AddAttribute(173, "ChildContent", (RenderFragment)(__builder3 => __builder3.AddContent(174, "Finalizar")));
+                    __builder2.CloseComponent();
+                }
+                if (ShowSaveAndTransit)
+                {
+                    __builder2.OpenComponent<MudMenuItem>(175);
+                    __builder2.AddComponentParameter(176, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, InTransit));
+                    __builder2.AddAttribute(177, "ChildContent", (RenderFragment)(__builder3 => __builder3.AddContent(178, "Em Trânsito")));
+                    __builder2.CloseComponent();
+                }
+                if (ShowCancelDocument)
+                {
+                    __builder2.OpenComponent<MudMenuItem>(179);
+                    __builder2.AddComponentParameter(180, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
+                    __builder2.AddAttribute(181, "ChildContent", (RenderFragment)(__builder3 => __builder3.AddContent(182, "Cancelar")));
+                    __builder2.CloseComponent();
+                }
+            }));
+            __builder.CloseComponent();
+        }
+    }
+
+    private void GoBack()
+    {
+        NavigationManager.NavigateTo(string.IsNullOrEmpty(DocTypeCode) ? "/scan-terminal/" : $"/scan-terminal/Documents/{DocTypeCode}");
+    }
+
+    private void SelectDocumentLine(DocumentLineModel documentLine)
+    {
+        selectedLine = documentLine;
+    }
+
+    /// <summary>
+    /// Only lines without an ordered quantity can be removed (the button is disabled otherwise);
+    /// the removal is stored with the next save.
+    /// </summary>
+    private void DeleteSelectedLine(MouseEventArgs args)
+    {
+        if (documentModel is null || selectedLine is null || selectedLine.OrderedQuantity > 0m)
+        {
+            return;
+        }
+
+        documentModel.DocumentLines.Remove(selectedLine);
+        selectedLine = null;
+    }
+
+    /// <summary>
+    /// The line component has already removed the allocation; the line total follows it and the
+    /// page redraws, since a plain Action does not re-render the page by itself.
+    /// </summary>
+    private void HandleDocumentLineAllocationDeleted(DocumentLineModel documentLine)
+    {
+        documentLine.RecalculateQuantity();
+        StateHasChanged();
     }
 }

@@ -65,14 +65,14 @@ namespace Server.Client.Pages
             // the event handler returns without waiting.
             EntityEventStore.RegisterHandler<EntityChangedEvent<Document, Guid>>(e =>
             {
-                _ = RefreshDocuments();
+                _ = RefreshDocuments(true);
             });
 
             // A change in holds also reloads both lists, so the holder shown beside each open
             // document stays current.
             EntityEventStore.RegisterHandler<DocumentLeaseChangedEvent>(e =>
             {
-                _ = RefreshDocuments();
+                _ = RefreshDocuments(true);
             });
 
             LayoutService.OnTextInputAction += HandleTextInputAction;
@@ -103,7 +103,7 @@ namespace Server.Client.Pages
 
             if (forceRefresh)
             {
-                StateHasChanged();
+                await InvokeAsync(StateHasChanged);
             }
         }
 
@@ -189,7 +189,7 @@ namespace Server.Client.Pages
             }
 
             // The document is opened by its barcode under this page's document type code.
-            NavigationManager.NavigateTo($"/scan-terminal/{nameof(Documents)}/{documentType.Code}/{document.Barcode}");
+            NavigationManager.NavigateTo($"/scan-terminal/Documents/{documentType.Code}/{document.Barcode}");
         }
 
         private async Task ReadOnlyIntentHandler((KeyboardEventArgs, string) parameters)

@@ -13,16 +13,13 @@ using Microsoft.JSInterop;
 using MudBlazor;
 using Reporting;
 using Server.Client.Dialogs;
-using Server.Client.Reports;
 using Shared.Common.Entities;
 using Shared.Common.Filters;
-using Shared.Common.Interfaces;
 using Shared.Common.Models;
 using Shared.Common.RequestFeatures;
 using Shared.Common.Validators;
 using Shared.Common.ValueObjects;
 using Shared.Events.Interfaces;
-using Shared.Hubs;
 using Shared.Interfaces;
 using Shared.Util;
 using Timer = System.Timers.Timer;
@@ -70,7 +67,7 @@ public partial class DocumentNew : ComponentBase
     /// The title shows the document number only once one exists; until then it shows just the
     /// document type description.
     /// </summary>
-    private string? DocumentTitle => DocumentModel?.DocumentNo.IsNullOrEmpty() ?? true ? DocumentType?.Description : $"{DocumentType?.Description} - {DocumentModel?.DocumentNo}";
+    private string? DocumentTitle => string.IsNullOrEmpty(DocumentModel?.DocumentNo) ? DocumentType?.Description : $"{DocumentType?.Description} - {DocumentModel?.DocumentNo}";
 
     [CascadingParameter(Name = "OnTerminalSettingsClick")]
     public required EventCallback<MouseEventArgs> OnTerminalSettingsClick { get; set; }
@@ -621,5 +618,69 @@ public partial class DocumentNew : ComponentBase
         }
 
         
+    }
+
+    /// <summary>
+    /// The page redraws on every model change so the title and CanConfirm follow the model.
+    /// </summary>
+    private void DocumentModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    {
+        StateHasChanged();
+    }
+
+    /// <summary>
+    /// The header fields the operation type needs: an origin where stock leaves, a destination
+    /// where it arrives, a customer for shipments and a supplier for receipts.
+    /// </summary>
+    private bool ValidateFields()
+    {
+        var operationType = DocumentModel.DocumentType.OperationType;
+        if (operationType != OperationType.Incoming && DocumentModel.OriginLocation == null)
+        {
+            Snackbar.Add("Local de origem não definido", Severity.Warning);
+            return false;
+        }
+        if (operationType != OperationType.Outgoing && DocumentModel.DestinationLocation == null)
+        {
+            Snackbar.Add("Local de destino não definido", Severity.Warning);
+            return false;
+        }
+        if (operationType == OperationType.Outgoing && DocumentModel.Customer == null)
+        {
+            Snackbar.Add("Cliente não definido", Severity.Warning);
+            return false;
+        }
+        if (operationType == OperationType.Incoming && DocumentModel.Supplier == null)
+        {
+            Snackbar.Add("Fornecedor não definido", Severity.Warning);
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Shows every rule the header breaks; the document is saved only when there are none.
+    /// </summary>
+    private bool ValidateHeader(Document document)
+    {
+        var result = _documentValidator.Validate(document);
+        foreach (var error in result.Errors)
+        {
+            Snackbar.Add(error.ErrorMessage, Severity.Error, options => options.DuplicatesBehavior = SnackbarDuplicatesBehavior.Allow);
+        }
+        return result.IsValid;
+    }
+
+    private void GoBack()
+    {
+        NavigationManager.NavigateTo(string.IsNullOrEmpty(DocTypeCode) ? "/scan-terminal/" : $"/scan-terminal/Documents/{DocTypeCode}");
+    }
+
+    /// <summary>
+    /// Back to the terminal's home page, which reflects the terminal's new (locked) state.
+    /// </summary>
+    private void GoToTerminal()
+    {
+        NavigationManager.NavigateTo("/scan-terminal/");
     }
 }

@@ -1,25 +1,21 @@
-using CodeBeam.MudBlazor.Extensions.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Server.Client.Dialogs;
 using Shared.Client.Services;
-using Shared.Common.Dtos.Print;
 using Shared.Common.Entities;
 using Shared.Common.Enums;
 using Shared.Common.Filters;
 using Shared.Common.Models;
 using Shared.Common.ValueObjects;
 using Shared.Common.Validators;
-using Shared.DI;
 using Shared.Events;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;
 using Shared.Util;
 using System.Text;
 using Shared.Common.Enums;
-using Shared.Common.Dtos.Print;
 using CloneExtensions;
 using Server.Client.Components;
 using Server.Client.Services;
@@ -31,7 +27,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 {
     // Stored parameters
     private Company? _company;
-    private OfflineShipmentValidator _offlineShipmentValidator = null!;
+    private OfflineShipmentValidator _offlineShipmentValidator = new();
 
     // Protection State
     private int _isProcessingBarcode;
@@ -460,7 +456,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
         if (result == null)
             return;
 
-        offlineShipmentLine.OfflineShipmentLineAllocations.Add(offlineShipmentLineAllocation);
+        offlineShipmentLine.OfflineShipmentLineAllocations.Add(new OfflineShipmentLineAllocationModel(result));
         // The line quantity is derived from its allocations, so it must be recalculated after
         // every add or replace.
         offlineShipmentLine.RecalculateQuantity();
@@ -554,6 +550,12 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
         offlineShipmentLine.OfflineShipmentLineAllocations[index] = new OfflineShipmentLineAllocationModel(result);
         offlineShipmentLine.RecalculateQuantity();
 
+        StateHasChanged();
+    }
+
+    private void SelectOfflineShipmentLine(OfflineShipmentLineModel offlineShipmentLine)
+    {
+        selectedLine = offlineShipmentLine;
         StateHasChanged();
     }
 
@@ -730,6 +732,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 
                     lastAllocation.LotCode = parseResult.Gs1Data.BatchOrLot;
                     lastAllocation.Quantity = quantity;
+                    selectedLine!.RecalculateQuantity();
                     StateHasChanged();
                     return true;
                 }
@@ -738,6 +741,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
                 decimal enteredQuantity = (await ShowQuantityDialog(1)) ?? 1;
                 lastAllocation.LotCode = barcodeText;
                 lastAllocation.Quantity = enteredQuantity;
+                selectedLine!.RecalculateQuantity();
                 StateHasChanged();
                 return true;
             }
@@ -906,6 +910,53 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
         return ssccCode;
     }
 
+    /// <summary>
+    /// Shows every rule the header breaks; the shipment is saved only when there are none.
+    /// </summary>
+    private bool ValidateHeader(OfflineShipment offlineShipment)
+    {
+        var result = _offlineShipmentValidator.Validate(offlineShipment);
+        foreach (var error in result.Errors)
+        {
+            Snackbar.Add(error.ErrorMessage, Severity.Error, options =>
+            {
+                options.VisibleStateDuration = 10000;
+                options.ShowCloseIcon = true;
+                options.RequireInteraction = true;
+            });
+        }
+
+        return result.IsValid;
+    }
+
+    /// <summary>
+    /// Every allocation must pass the allocation rules; the first one that fails is reported with
+    /// its product and stops the save.
+    /// </summary>
+    private bool ValidateLines(OfflineShipment offlineShipment)
+    {
+        OfflineShipmentLineAllocationValidator allocationValidator = new();
+        foreach (var offlineShipmentLine in offlineShipment.OfflineShipmentLines)
+        {
+            foreach (var offlineShipmentLineAllocation in offlineShipmentLine.OfflineShipmentLineAllocations)
+            {
+                var result = allocationValidator.Validate(offlineShipmentLineAllocation);
+                if (result.IsValid)
+                    continue;
+
+                Snackbar.Add($"{offlineShipmentLine.Product?.Name ?? offlineShipmentLine.Description}: {result.Errors.First().ErrorMessage}", Severity.Error, options =>
+                {
+                    options.VisibleStateDuration = 10000;
+                    options.ShowCloseIcon = true;
+                    options.RequireInteraction = true;
+                });
+                return false;
+            }
+        }
+
+        return true;
+    }
+
     private async Task<OfflineShipmentLineAllocation?> ShowOfflineShipmentLineAllocationDetailDialog(OfflineShipmentLineAllocation offlineShipmentLineAllocation, OfflineShipmentLine offlineShipmentLine)
     {
         // options
@@ -938,10 +989,9 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
         // options
         DialogOptions options = new() { Position = DialogPosition.TopCenter };
 
-        // The quantity argument is ignored, and the dialog always opens with 1.
         var parameters = new DialogParameters<QuantityDialog>()
         {
-            { x => x.Quantity, 1m },
+            { x => x.Quantity, quantity },
         };
 
         var dialog = await DialogService.ShowAsync<QuantityDialog>(null, parameters, options);
@@ -951,6 +1001,11 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
             return null;
 
         return retVal;
+    }
+
+    private void GoBack()
+    {
+        NavigationManager.NavigateTo("/scan-terminal/offline-shipments");
     }
 
     private async Task ShowCodeNotFound()

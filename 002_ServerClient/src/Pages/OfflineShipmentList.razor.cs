@@ -4,21 +4,16 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Server.Client.Components;
 using Server.Client.Dialogs;
-using Server.Client.Components.ShipmentList;
-using Server.Client.Helpers;
-using Server.Client.Extensions;
 using Server.Client.Services;
 using Shared.Common;
 using Shared.Common.Entities;
 using Shared.Common.Enums;
 using Shared.Common.Filters;
 using Shared.Common.Models;
-using Shared.Common.Requests;
 using Shared.Events;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;
 using Shared.Util;
-using Shared.Util.Extensions;
 
 namespace Server.Client.Pages
 {
@@ -138,8 +133,8 @@ namespace Server.Client.Pages
 
             // The returned task is discarded, so an exception thrown during this refresh is not
             // observed here.
-            EntityEventStore.RegisterHandler<EntityChangedEvent<OfflineShipment, Guid>>(_ => _ = RefreshOfflineShipments(true));
-            LayoutService.OnTextInputAction += HandleTextInputAction;
+            EntityEventStore.RegisterHandler<EntityChangedEvent<OfflineShipment, Guid>>(e => _ = RefreshOfflineShipments(true));
+            LayoutService.OnTextInputAction += OnBarcodeScanned;
 
             isLoading = false;
             ChangeLoaderVisibility!(false);
@@ -178,16 +173,18 @@ namespace Server.Client.Pages
             {
                 // Duplicates are allowed so that scanning the same unknown barcode twice still
                 // shows a warning each time.
-                Snackbar.Add("Documento não encontrado", Severity.Error, options => options.DuplicatesBehavior = SnackbarDuplicatesBehavior.AllowDuplicates);
+                Snackbar.Add("Documento não encontrado", Severity.Error, options => options.DuplicatesBehavior = SnackbarDuplicatesBehavior.Allow);
                 return;
             }
 
             NavigationManager.NavigateTo(GetOfflineShipmentLink(offlineShipment.Barcode));
         }
 
+        private static string GetOfflineShipmentLink(string? barcode) => $"/scan-terminal/offline-shipments/{barcode}";
+
         private void CloseSettings()
         {
-            settingsComponent.Close();
+            isSettingsOpen = false;
         }
 
         /// <summary>
@@ -196,7 +193,7 @@ namespace Server.Client.Pages
         /// </summary>
         void IDisposable.Dispose()
         {
-            LayoutService.OnTextInputAction -= HandleTextInputAction;
+            LayoutService.OnTextInputAction -= OnBarcodeScanned;
             LayoutService.SetBarcodeReaderVisibility(false);
             LayoutService.SetBarcodeReaderBufferVisibility(false);
             LayoutService.SetTerminalSettingsClickAction(null);

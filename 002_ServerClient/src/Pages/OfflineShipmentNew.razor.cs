@@ -238,6 +238,39 @@ public partial class OfflineShipmentNew : ComponentBase
 		}
 	}
 
+	/// <summary>
+	/// The page redraws on every model change so the title and CanConfirm follow the model.
+	/// </summary>
+	private void DocumentModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+	{
+		StateHasChanged();
+	}
+
+	/// <summary>
+	/// Checks the fields picked on the page with the same rules as the header, before anything is saved.
+	/// </summary>
+	private bool ValidateFields()
+	{
+		return ValidateHeader(OfflineShipmentModel.GetEntity());
+	}
+
+	/// <summary>
+	/// Shows every rule the header breaks; the shipment is saved only when there are none.
+	/// </summary>
+	private bool ValidateHeader(OfflineShipment offlineShipment)
+	{
+		var result = _offlineShipmentValidator.Validate(offlineShipment);
+		foreach (var error in result.Errors) {
+			Snackbar.Add(error.ErrorMessage, Severity.Error);
+		}
+		return result.IsValid;
+	}
+
+	private void GoBack()
+	{
+		NavigationManager.NavigateTo("/scan-terminal/offline-shipments");
+	}
+
 	private async Task OnCustomerClick(){
 		DialogOptions options = new DialogOptions() { FullScreen = true };
 		var dialogParameters = new DialogParameters<CustomerSearchDialog>

@@ -2,18 +2,10 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using System.Linq;
-using Server.Client.Components.Dialogs;
-using Server.Client.Pages.ProductionRun_;
-using Server.Client.Pages.ProductionRun_.Execution_;
-using Server.Client.Pages.ProductionRun_.Dispatching_;
-using Server.Client.Pages.Shipment_;
-using Server.Client.Pages.Return_;
 using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Interfaces;
 using Microsoft.JSInterop;
-using Server.Client.Extensions;
-using Server.Client.Pages.Return_.GT_;
 
 namespace Server.Client.Pages
 {

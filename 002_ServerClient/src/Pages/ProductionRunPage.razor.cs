@@ -4,9 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Reporting.ReportModels;
 using Server.Client.Components;
-using Server.Client.Configs;
 using Server.Client.Dialogs;
 using Server.Client.Services;
 using Shared.Common.Entities;
@@ -19,7 +17,7 @@ using Shared.Events;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;
 using System.Text;
-using static MudBlazor.CategoryTypes;
+
 
 namespace Server.Client.Pages;
 
@@ -63,6 +61,12 @@ public partial class ProductionRunPage : ComponentBase, IDisposable
     /// evaluated after a run has been loaded.
     /// </summary>
     private string OperationDescription => $"#{productionRunModel.Number} [{productionRunModel.PackagingProduct.Product.Name}]";
+
+    private readonly RenderFragment PageTitleContent = builder => builder.AddContent(3, "Produção");
+
+    private readonly RenderFragment BackButtonContent = builder => builder.AddMarkupContent(18, "<i class=\"fa-sharp fa-light fa-arrow-left h-6 w-6\"></i> ");
+
+    private readonly RenderFragment SettingsButtonContent = builder => builder.AddMarkupContent(40, "<i class=\"fa-sharp fa-light fa-bars h-6 w-6\"></i> ");
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -489,6 +493,11 @@ public partial class ProductionRunPage : ComponentBase, IDisposable
             p.ShowSettingsButton = false;
         });
         StateHasChanged();
+    }
+
+    private void GoBack()
+    {
+        NavigationManager.NavigateTo("/scan-terminal/ProductionRuns");
     }
 
     private async Task ShowBeepFailedAsync()

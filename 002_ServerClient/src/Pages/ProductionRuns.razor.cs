@@ -59,6 +59,21 @@ public partial class ProductionRuns : ComponentBase {
     }
 
 
+    private void OnEntityChangedEvent(EntityChangedEvent<ProductionRun, Guid> e) {
+        // The event arrives outside the render cycle, so the reload and the render go through
+        // InvokeAsync; the returned task is not awaited by the event store.
+        _ = this.InvokeAsync(async () => {
+            await this.RefreshProductionRuns();
+            this.StateHasChanged();
+        });
+    }
+
+
+    private void CloseSettings() {
+        this.isSettingsOpen = false;
+    }
+
+
     private async Task SubmitAsync((KeyboardEventArgs, string) parameters) {
         // Checks both Code and Key so Enter is recognised from either property; any other key does
         // nothing.

@@ -4,7 +4,6 @@ using Shared.Interfaces;
 using Microsoft.JSInterop;
 using Microsoft.AspNetCore.Components;
 using CommunityToolkit.Mvvm.Messaging;
-using Shared.Common.DTO;
 using Server.Client.Dialogs;
 
 namespace Server.Client.Pages;
