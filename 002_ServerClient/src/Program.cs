@@ -28,73 +28,7 @@ namespace Server.Client
             builder.RootComponents.Add<App>("#app");
             builder.RootComponents.Add<HeadOutlet>("head::after");
 
-            #region Mud Blazor
-
-            builder.Services.AddMudServices();
-            builder.Services.AddMudExtensions();
-            builder.Services.AddBlazoredLocalStorage();
-            builder.Services.AddMemoryCache();
-
-            #endregion
-
-            // Registro de serviços
-            #region API Services
-            builder.Services.AddTransient<ICarrierService, ApiCarrierService>();
-            builder.Services.AddTransient<ICompanyService, ApiCompanyService>();
-            builder.Services.AddTransient<ICustomerService, ApiCustomerService>();
-            builder.Services.AddTransient<IDiagnosticsService, ApiDiagnosticsService>();
-            builder.Services.AddTransient<IDocumentService, ApiDocumentService>();
-            builder.Services.AddTransient<IDocumentLeaseStore, ApiDocumentLeaseStore>();
-            builder.Services.AddTransient<IDocumentStatusService, ApiDocumentStatusService>();
-            builder.Services.AddTransient<IDocumentTypeService, ApiDocumentTypeService>();
-            builder.Services.AddTransient<IDocumentTypeDocumentStatusMappingService, ApiDocumentTypeDocumentStatusMappingService>();
-            builder.Services.AddTransient<IDriverService, ApiDriverService>();
-            // Singletons live for the whole browser session, so state kept here is shared by every
-            // page and component.
-            builder.Services.AddSingleton<IEntityEventStore, EntityEventStore>();
-            builder.Services.AddTransient<IGS1Encoder, JsGS1Encoder>();
-            builder.Services.AddTransient<IHandlingUnitService, ApiHandlingUnitService>();
-            builder.Services.AddTransient<IHandlingUnitTypeService, ApiHandlingUnitTypeService>();
-            builder.Services.AddTransient<IInventoryService, ApiInventoryService>();
-            builder.Services.AddTransient<ILocationService, ApiLocationService>();
-            builder.Services.AddTransient<ILotService, ApiLotService>();
-            builder.Services.AddTransient<ILotTypeService, ApiLotTypeService>();
-            builder.Services.AddTransient<IOfflineShipmentService, ApiOfflineShipmentService>();
-            builder.Services.AddTransient<IPackSpecService, ApiPackSpecService>();
-            builder.Services.AddTransient<IPackSpecProductService, ApiPackSpecProductService>();
-            builder.Services.AddTransient<IProductService, ApiProductService>();
-            builder.Services.AddTransient<IProductTypeService, ApiProductTypeService>();
-            builder.Services.AddTransient<IProductionRunService, ApiProductionRunService>();
-            builder.Services.AddTransient<ProductionReplenishmentService>();
-            builder.Services.AddTransient<ApiReleaseService>();
-            builder.Services.AddTransient<IReportFileService, ApiReportFileService>();
-            builder.Services.AddTransient<ISeriesService, ApiSeriesService>();
-            builder.Services.AddTransient<StockMovementHelperService, StockMovementHelperService>();
-            builder.Services.AddTransient<ISequenceCounterService, ApiSequenceCounterService>();
-            // Singleton so cached entries survive across the transient API services that use it.
-            builder.Services.AddSingleton<IServiceCache, MemoryServiceCache>();
-            builder.Services.AddTransient<ITerminalService, ApiTerminalService>();
-            builder.Services.AddTransient<ITerminalPrinterService, ApiTerminalPrinterService>();
-            builder.Services.AddTransient<IUOMService, ApiUOMService>();
-            builder.Services.AddTransient<IVehicleService, ApiVehicleService>();
-            builder.Services.AddTransient<BarcodeProcessor, BarcodeProcessor>();
-            // The hub, print server and API clients are single instances so one connection and
-            // client state are shared app-wide.
-            builder.Services.AddSingleton<ApiHubService, ApiHubService>();
-            builder.Services.AddSingleton<ApiPrintServerService, ApiPrintServerService>();
-            builder.Services.AddSingleton<IApiHubClient, ApiHubClient>();
-            builder.Services.AddSingleton<IApiClient, ApiClient>();
-            builder.Services.AddSingleton<LayoutService, LayoutService>();
-            // Resolves to the static instance instead of constructing one, so the container and
-            // direct callers share the same object.
-            builder.Services.AddSingleton<IAppHelperService, AppHelperService>(sp => AppHelperService.Instance);
-
-            builder.Services.AddTransient<ISupplierService, ApiSupplierService>();
-
-
-
-
-            #endregion
+            AddServices(builder.Services);
             var host = builder.Build();
 
             // Only logs the message; unhandled exceptions are written to the browser console and
@@ -117,6 +51,75 @@ namespace Server.Client
             {
                 Console.WriteLine($"Caught exception: {ex.Message}");
             }
+        }
+
+        /// <summary>Registers the app's services; the tests wire the client through this too.</summary>
+        internal static void AddServices(IServiceCollection services)
+        {
+            #region Mud Blazor
+
+            services.AddMudServices();
+            services.AddMudExtensions();
+            services.AddBlazoredLocalStorage();
+            services.AddMemoryCache();
+
+            #endregion
+
+            // Registro de serviços
+            #region API Services
+            services.AddTransient<ICarrierService, ApiCarrierService>();
+            services.AddTransient<ICompanyService, ApiCompanyService>();
+            services.AddTransient<ICustomerService, ApiCustomerService>();
+            services.AddTransient<IDiagnosticsService, ApiDiagnosticsService>();
+            services.AddTransient<IDocumentService, ApiDocumentService>();
+            services.AddTransient<IDocumentLeaseStore, ApiDocumentLeaseStore>();
+            services.AddTransient<IDocumentStatusService, ApiDocumentStatusService>();
+            services.AddTransient<IDocumentTypeService, ApiDocumentTypeService>();
+            services.AddTransient<IDocumentTypeDocumentStatusMappingService, ApiDocumentTypeDocumentStatusMappingService>();
+            services.AddTransient<IDriverService, ApiDriverService>();
+            // Singletons live for the whole browser session, so state kept here is shared by every
+            // page and component.
+            services.AddSingleton<IEntityEventStore, EntityEventStore>();
+            services.AddTransient<IGS1Encoder, JsGS1Encoder>();
+            services.AddTransient<IHandlingUnitService, ApiHandlingUnitService>();
+            services.AddTransient<IHandlingUnitTypeService, ApiHandlingUnitTypeService>();
+            services.AddTransient<IInventoryService, ApiInventoryService>();
+            services.AddTransient<ILocationService, ApiLocationService>();
+            services.AddTransient<ILotService, ApiLotService>();
+            services.AddTransient<ILotTypeService, ApiLotTypeService>();
+            services.AddTransient<IOfflineShipmentService, ApiOfflineShipmentService>();
+            services.AddTransient<IPackSpecService, ApiPackSpecService>();
+            services.AddTransient<IPackSpecProductService, ApiPackSpecProductService>();
+            services.AddTransient<IProductService, ApiProductService>();
+            services.AddTransient<IProductTypeService, ApiProductTypeService>();
+            services.AddTransient<IProductionRunService, ApiProductionRunService>();
+            services.AddTransient<ProductionReplenishmentService>();
+            services.AddTransient<ApiReleaseService>();
+            services.AddTransient<IReportFileService, ApiReportFileService>();
+            services.AddTransient<ISeriesService, ApiSeriesService>();
+            services.AddTransient<StockMovementHelperService, StockMovementHelperService>();
+            services.AddTransient<ISequenceCounterService, ApiSequenceCounterService>();
+            // Singleton so cached entries survive across the transient API services that use it.
+            services.AddSingleton<IServiceCache, MemoryServiceCache>();
+            services.AddTransient<ITerminalService, ApiTerminalService>();
+            services.AddTransient<ITerminalPrinterService, ApiTerminalPrinterService>();
+            services.AddTransient<IUOMService, ApiUOMService>();
+            services.AddTransient<IVehicleService, ApiVehicleService>();
+            services.AddTransient<BarcodeProcessor, BarcodeProcessor>();
+            // The hub, print server and API clients are single instances so one connection and
+            // client state are shared app-wide.
+            services.AddSingleton<ApiHubService, ApiHubService>();
+            services.AddSingleton<ApiPrintServerService, ApiPrintServerService>();
+            services.AddSingleton<IApiHubClient, ApiHubClient>();
+            services.AddSingleton<IApiClient, ApiClient>();
+            services.AddSingleton<LayoutService, LayoutService>();
+            // Resolves to the static instance instead of constructing one, so the container and
+            // direct callers share the same object.
+            services.AddSingleton<IAppHelperService, AppHelperService>(sp => AppHelperService.Instance);
+
+            services.AddTransient<ISupplierService, ApiSupplierService>();
+
+            #endregion
         }
     }
 }

@@ -1,0 +1,46 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Shared.Client.Interfaces;
+
+namespace Server.Tests.Harness
+{
+    /// <summary>
+    /// A bUnit context holding the client's services as Program wires them, with the page's origin at the
+    /// API server stand-in, as when the app is served from it.
+    /// </summary>
+    public class ClientContext : BunitContext
+    {
+        public ClientContext(ApiServerFixture server)
+        {
+            Server = server;
+            JSInterop.Mode = JSRuntimeMode.Loose;
+            global::Server.Client.Program.AddServices(Services);
+            Services.AddSingleton<NavigationManager>(new ServerNavigationManager(new Uri(server.Url, "/scan-terminal/").ToString()));
+        }
+
+        public ApiServerFixture Server { get; }
+
+        public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
+
+        /// <summary>Connects the app's hub client as the given terminal, as the layout does once a terminal is chosen.</summary>
+        public async Task ConnectAsync(Guid? terminalId)
+        {
+            var apiClient = Get<IApiClient>();
+            Get<IApiHubClient>();
+            await apiClient.InitAsync(Server.Url.Host, Server.Url.Port, terminalId);
+            Assert.True(await apiClient.TryConnectAsync(false));
+        }
+
+        private sealed class ServerNavigationManager : NavigationManager
+        {
+            public ServerNavigationManager(string baseUri) => Initialize(baseUri, baseUri);
+
+            protected override void NavigateToCore(string uri, NavigationOptions options)
+            {
+                Uri = ToAbsoluteUri(uri).ToString();
+                NotifyLocationChanged(false);
+            }
+        }
+    }
+}
