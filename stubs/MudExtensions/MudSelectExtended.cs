@@ -49,27 +49,18 @@ public class MudSelectItemExtended<T> : ComponentBase
 }
 
 /// <summary>
-/// A group of items. Its own header (Text, with Style) is a non-selectable subheader shown only when Text
-/// is set; the ChildContent follows as siblings, so a Style on the group never hides its items.
+/// A group of items: its ChildContent (a subheader and the items) as siblings in the list. Sticky and Style
+/// belong to the group's own header, which callers leave empty, so they change nothing here.
 /// </summary>
 public class MudSelectItemGroupExtended<T> : ComponentBase
 {
-    [Parameter] public string? Text { get; set; }
     [Parameter] public bool Sticky { get; set; }
     [Parameter] public string? Style { get; set; }
     [Parameter] public RenderFragment? ChildContent { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        if (Text is not null)
-        {
-            builder.OpenComponent<MudListSubheader>(0);
-            builder.AddComponentParameter(1, nameof(MudListSubheader.Class), Sticky ? "mud-list-subheader-sticky" : null);
-            builder.AddComponentParameter(2, nameof(MudListSubheader.Style), Style);
-            builder.AddComponentParameter(3, nameof(MudListSubheader.ChildContent), (RenderFragment)(b => b.AddContent(0, Text)));
-            builder.CloseComponent();
-        }
-        builder.AddContent(4, ChildContent);
+        builder.AddContent(0, ChildContent);
     }
 }
 
@@ -79,8 +70,16 @@ public class MudListSubheaderExtended<T> : ComponentBase
     [Parameter] public bool Sticky { get; set; }
     [Parameter] public RenderFragment? ChildContent { get; set; }
 
+    /// <summary>Set by the select while it renders its items only to learn them (outside the open list).</summary>
+    [CascadingParameter(Name = "HideContent")] public bool HideContent { get; set; }
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
+        if (HideContent)
+        {
+            return;
+        }
+
         builder.OpenComponent<MudListSubheader>(0);
         builder.AddComponentParameter(1, nameof(MudListSubheader.Class), Sticky ? "mud-list-subheader-sticky" : null);
         builder.AddComponentParameter(2, nameof(MudListSubheader.ChildContent), ChildContent);

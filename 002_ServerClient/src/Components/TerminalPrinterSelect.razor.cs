@@ -42,7 +42,7 @@ namespace Server.Client.Components
             {
                 RenderFragment groupContent = group =>
                 {
-                    RenderFragment headerContent = header => header.AddContent(17, terminal.Description);
+                    RenderFragment headerContent = header => header.AddContent(17, $"{terminal.Description} ({(terminal.IsConnected ? "ligado" : "desligado")})");
 
                     group.OpenComponent<MudListSubheaderExtended<Terminal>>(14);
                     group.AddComponentParameter(15, "Sticky", StickyGroups);

@@ -374,17 +374,8 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             __builder.OpenComponent<MudMenu>(161);
             __builder.AddComponentParameter(162, "AnchorOrigin", Origin.TopRight);
             __builder.AddComponentParameter(163, "TransformOrigin", Origin.BottomRight);
-            __builder.AddAttribute(164, "ActivatorContent", (RenderFragment)(__builder2 =>
-            {
-                __builder2.OpenComponent<MudButton>(165);
-                __builder2.AddComponentParameter(166, "Style", "background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
-                __builder2.AddComponentParameter(167, "Class", "rounded-0");
-                __builder2.AddAttribute(168, "ChildContent", (RenderFragment)(__builder3 =>
-                {
-                    __builder3.AddMarkupContent(169, "<i class=\"fa-sharp fa-light fa-ellipsis-vertical\"></i>");
-                }));
-                __builder2.CloseComponent();
-            }));
+            __builder.AddComponentParameter(164, "Icon", Icons.Material.Filled.MoreVert);
+            __builder.AddComponentParameter(165, "Color", Color.Inherit);
             __builder.AddAttribute(170, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 if (ShowSaveAndClose)

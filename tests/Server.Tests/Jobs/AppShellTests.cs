@@ -1,0 +1,108 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Server.Client.Layout;
+using Server.Client.Pages;
+using Server.Client.Services;
+using Server.Tests.Harness;
+using Shared.Common.Entities;
+using Shared.Common.Filters;
+using Shared.Interfaces;
+
+namespace Server.Tests.Jobs
+{
+    /// <summary>Jobs 1 to 4: start and connect, terminal settings, home, scanner input; the layout as the app mounts it, against the API server stand-in.</summary>
+    public class AppShellTests : IClassFixture<ApiServerFixture>
+    {
+        private static readonly Guid PDA01 = new("7e000000-0000-4000-8000-000000000001");
+        private static readonly Guid PrintStation = new("7e000000-0000-4000-8000-000000000004");
+        private readonly ApiServerFixture _server;
+
+        public AppShellTests(ApiServerFixture server) => _server = server;
+
+        private static void StoredTerminal(ClientContext context, Guid? terminalId)
+        {
+            context.JSInterop.Setup<string?>(i => i.Identifier == "localStorage.getItem")
+                .SetResult(terminalId is null ? null : $"\"{terminalId}\"");
+        }
+
+        private static IRenderedComponent<MainLayout> RenderLayout(ClientContext context, RenderFragment? body = null)
+        {
+            return context.Render<MainLayout>(p => p.Add(x => x.Body, body ?? (b => b.AddContent(0, "página"))));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task A_terminal_is_picked_when_none_or_no_handheld_is_stored_and_then_remembered(bool storedPrintStation)
+        {
+            await using var context = new ClientContext(_server);
+            StoredTerminal(context, storedPrintStation ? PrintStation : null);
+
+            var cut = RenderLayout(context);
+            cut.WaitForAssertion(() => Assert.Contains("PDA02", cut.Markup), TimeSpan.FromSeconds(10));
+            cut.FindAll(".mud-list-item").First(e => e.TextContent.Contains("PDA02")).Click();
+            cut.FindAll("button").First(b => b.TextContent.Trim() == "OK").Click();
+
+            cut.WaitForAssertion(() => Assert.Equal("PDA02", cut.Instance.CurrentTerminal?.Code), TimeSpan.FromSeconds(10));
+            cut.WaitForAssertion(() => Assert.Contains("página", cut.Markup));
+            var stored = context.JSInterop.Invocations.Single(i => i.Identifier == "localStorage.setItem");
+            Assert.Equal("terminalId", stored.Arguments[0]);
+            Assert.Contains("7e000000-0000-4000-8000-000000000002", stored.Arguments[1]!.ToString());
+        }
+
+        [Fact]
+        public async Task Terminal_settings_are_saved_and_the_current_terminal_reloaded()
+        {
+            await using var context = new ClientContext(_server);
+            StoredTerminal(context, PDA01);
+            var cut = RenderLayout(context);
+            cut.WaitForElement("button[aria-label='Definições do terminal']", TimeSpan.FromSeconds(10)).Click();
+            cut.WaitForAssertion(() => Assert.Contains("Definições do terminal PDA01", cut.Markup), TimeSpan.FromSeconds(10));
+            var palletReport = cut.FindComponents<MudBlazor.MudSelect<string>>()[0].Instance;
+            await cut.InvokeAsync(() => palletReport.ValueChanged.InvokeAsync("Etiqueta Palete Exportação"));
+            cut.FindAll("button").First(b => b.TextContent.Trim() == "Gravar").Click();
+
+            cut.WaitForAssertion(() => Assert.DoesNotContain("Definições do terminal PDA01", cut.Markup), TimeSpan.FromSeconds(10));
+            var saved = await context.Get<ITerminalService>().FindByIdAsync(PDA01);
+            Assert.Equal("Etiqueta Palete Exportação", saved!.PalletLabelReport);
+            cut.WaitForAssertion(() => Assert.Equal("Etiqueta Palete Exportação", cut.Instance.CurrentTerminal!.PalletLabelReport));
+        }
+
+        [Fact]
+        public async Task Home_shows_a_card_per_operation_with_its_count()
+        {
+            await using var context = new ClientContext(_server);
+            StoredTerminal(context, PDA01);
+            var cut = RenderLayout(context, b => { b.OpenComponent<Home>(0); b.CloseComponent(); });
+            cut.WaitForAssertion(() => Assert.Contains("Transferências abertas", cut.Markup), TimeSpan.FromSeconds(10));
+            var openGTs = await context.Get<IDocumentService>().GetCountAsync(new DocumentFilter { DocumentTypeId = DocumentType.GTId, DocumentStatusIds = [DocumentStatus.OpenId] });
+
+            cut.WaitForAssertion(() =>
+            {
+                var card = cut.FindAll(".mud-paper").First(e => e.TextContent.Contains("Transferências abertas"));
+                Assert.Contains(openGTs.ToString(), card.QuerySelector(".mud-chip")!.TextContent);
+            });
+            cut.FindAll(".mud-paper").First(e => e.TextContent.Contains("Produção")).Click();
+            Assert.EndsWith("/scan-terminal/ProductionRuns", context.Get<NavigationManager>().Uri);
+        }
+
+        [Fact]
+        public async Task Scanned_text_reaches_the_page_from_the_key_listener_and_from_manual_entry()
+        {
+            await using var context = new ClientContext(_server);
+            StoredTerminal(context, PDA01);
+            var cut = RenderLayout(context, b => { b.OpenComponent<DocumentList>(0); b.AddAttribute(1, "DocType", "GT"); b.CloseComponent(); });
+            cut.WaitForAssertion(() => Assert.Contains("GT A/1", cut.Markup), TimeSpan.FromSeconds(10));
+            var navigation = context.Get<NavigationManager>();
+
+            await cut.InvokeAsync(() => cut.Instance.OnTextInput("GTA000001"));
+            cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/Documents/GT/GTA000001", navigation.Uri), TimeSpan.FromSeconds(10));
+
+            cut.Find("button[aria-label='Ler código']").Click();
+            cut.Find(".mud-paper input").Input("GTA000002");
+            cut.Find(".mud-paper input").KeyDown(new KeyboardEventArgs { Key = "Enter", Code = "Enter" });
+            cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/Documents/GT/GTA000002", navigation.Uri), TimeSpan.FromSeconds(10));
+        }
+    }
+}
