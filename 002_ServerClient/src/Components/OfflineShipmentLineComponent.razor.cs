@@ -315,9 +315,16 @@ public partial class OfflineShipmentLineComponent : ComponentBase
         OnOfflineShipmentLineAllocationDeleted?.Invoke(OfflineShipmentLine);
     }
 
-    private static readonly RenderFragment AddAllocationButtonContent = builder => builder.AddMarkupContent(0, "<i class=\"fa-sharp fa-solid fa-plus\"></i>");
+    private static readonly RenderFragment AddAllocationButtonContent = builder => RenderIcon(builder, Icons.Material.Filled.Add);
 
-    private static readonly RenderFragment EditAllocationButtonContent = builder => builder.AddMarkupContent(0, "<i class=\"fa-sharp fa-solid fa-pen\"></i>");
+    private static readonly RenderFragment EditAllocationButtonContent = builder => RenderIcon(builder, Icons.Material.Filled.Edit);
 
-    private static readonly RenderFragment DeleteAllocationButtonContent = builder => builder.AddMarkupContent(0, "<i class=\"fa-sharp fa-solid fa-trash\"></i>");
+    private static readonly RenderFragment DeleteAllocationButtonContent = builder => RenderIcon(builder, Icons.Material.Filled.Delete);
+
+    private static void RenderIcon(RenderTreeBuilder builder, string icon)
+    {
+        builder.OpenComponent<MudIcon>(0);
+        builder.AddComponentParameter(1, "Icon", icon);
+        builder.CloseComponent();
+    }
 }

@@ -209,6 +209,7 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
             await SupplierService.SaveAsync(supplier);
 
             this.Document!.Supplier.EggProducerSites.Add(eggProducerSite);
+            this.EggProducerCodes.Add(eggProducerCode);
 
             this.DocumentLineAllocation!.Lot!.EggProducerCode = eggProducerCode;
         }
@@ -233,11 +234,10 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
         if (stockLevel is not null)
         {
             this.DocumentLineAllocationModel!.OriginLocation = stockLevel.Location;
-            // Lots and packagings are matched by reference equality here, unlike the Id match used
-            // during initialization, so an instance from the search dialog that is not the same
-            // object leaves the field null.
-            this.DocumentLineAllocationModel.Lot = stockLevel.Lot == null ? null : this.Lots.FirstOrDefault(lot => lot == stockLevel.Lot);
-            this.DocumentLineAllocationModel.ProductPackaging = stockLevel.ProductPackaging == null ? null : this.ProductPackagings.FirstOrDefault(pp => pp == stockLevel.ProductPackaging);
+            // Lots and packagings are matched by Id, as during initialization: the search dialog
+            // loads its own instances, so the select keeps referring to items of its lists.
+            this.DocumentLineAllocationModel.Lot = stockLevel.Lot == null ? null : this.Lots.FirstOrDefault(lot => lot.Id == stockLevel.Lot.Id);
+            this.DocumentLineAllocationModel.ProductPackaging = stockLevel.ProductPackaging == null ? null : this.ProductPackagings.FirstOrDefault(pp => pp.Id == stockLevel.ProductPackaging.Id);
             this.DocumentLineAllocationModel.OriginHandlingUnit = stockLevel.HandlingUnit;
 
             decimal factor = 1.0M;

@@ -25,4 +25,24 @@ public partial class NewEggProducerCodeDialog : ComponentBase
     /// a string.
     /// </summary>
     public string EggProducerCode { get; set; } = "";
+
+    /// <summary>
+    /// Closes with the code (a string, as the allocation dialog reads it) only when it is valid for
+    /// the production system; otherwise each rule it breaks is shown and the dialog stays open.
+    /// </summary>
+    void Submit()
+    {
+        var result = EggProducerCodeValidator.Validate(EggProducerCode, EggProductionSystem);
+        foreach (var error in result.Errors)
+        {
+            Snackbar.Add(error.ErrorMessage, Severity.Error);
+        }
+
+        if (result.IsValid)
+        {
+            MudDialog.Close(DialogResult.Ok(EggProducerCode.Trim()));
+        }
+    }
+
+    void Cancel() => MudDialog.Cancel();
 }

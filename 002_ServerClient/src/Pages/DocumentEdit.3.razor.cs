@@ -214,13 +214,12 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         };
 
 
-        // The allocation is added only when the detail dialog returns a result. The model built
-        // here is the one added, not the dialog's returned entity, so edits made inside the dialog
-        // are not carried into this new allocation.
+        // The allocation is added only when the detail dialog returns a result, and it is the
+        // dialog's returned entity that is added, so edits made inside the dialog are kept.
         var newDocumentLineAllocation = await ShowDocumentLineAllocationDetailDialog(documentLineAllocation.GetEntity(), documentLine.GetEntity());
         if (newDocumentLineAllocation != null)
         {
-            documentLine.DocumentLineAllocations.Add(documentLineAllocation);
+            documentLine.DocumentLineAllocations.Add(new DocumentLineAllocationModel(newDocumentLineAllocation));
             documentLine.RecalculateQuantity();
             // A line created above is attached to the document only once its first allocation is
             // confirmed, so cancelling the dialog leaves no empty line behind.

@@ -143,6 +143,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                         // instead of adding a new line.
                         allocation.Lot = lot;
                         allocation.Quantity = quantity;
+                        this.selectedLine!.RecalculateQuantity();
                         this.StateHasChanged();
                         return true;
                     }
@@ -171,6 +172,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 
                     allocation.Lot = lot2;
                     allocation.Quantity = quantity2;
+                    this.selectedLine!.RecalculateQuantity();
                     this.StateHasChanged();
                     return true;
                 }

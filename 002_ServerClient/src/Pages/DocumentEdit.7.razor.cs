@@ -122,7 +122,7 @@ public partial class DocumentEdit {
 	/// Shows every rule the header breaks; the document is saved only when there are none.
 	/// </summary>
 	private bool ValidateHeader(Document document) {
-		var result = _documentValidator!.Validate(document);
+		var result = _documentValidator!.ValidateHeader(document);
 		foreach (var error in result.Errors) {
 			Snackbar.Add(error.ErrorMessage, Severity.Error, options => { options.ShowCloseIcon = true; options.VisibleStateDuration = 10000; options.RequireInteraction = true; });
 		}

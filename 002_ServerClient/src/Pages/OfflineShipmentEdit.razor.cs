@@ -31,6 +31,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 
     // Protection State
     private int _isProcessingBarcode;
+    private string? _loadedBarcode;
     // --- Dependency Injections
     [Parameter] public string? Barcode { get; set; }
 
@@ -111,6 +112,12 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 
     protected override async Task OnParametersSetAsync()
     {
+        // The layout passes its cascading values again on every render it does (the loader call
+        // below causes one), so the shipment is loaded only when the barcode changes.
+        if (Barcode == _loadedBarcode)
+            return;
+        _loadedBarcode = Barcode;
+
         // Each missing prerequisite shows a persistent error and navigates back before any loading
         // starts.
         if (string.IsNullOrEmpty(Barcode))
@@ -159,8 +166,9 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 
         _company = await CompanyService.GetAsync();
 
-        // Subscribed here and removed in DisposeAsync. OnParametersSetAsync runs again whenever
-        // parameters change, which would add the handler again.
+        // Subscribed here and removed in DisposeAsync; removed first so a new barcode does not add
+        // the handler again.
+        LayoutService.OnTextInputAction -= HandleTextInputAction;
         LayoutService.OnTextInputAction += HandleTextInputAction;
 
         await LoadDocumentAsync(Barcode);
@@ -519,7 +527,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
         if (result == null || result.Data == null)
             return;
 
-        if (result.Data is not Product product)
+        if (result.Data is not ProductModel product)
             return;
 
         await LoadProductAsync(product.Id!.Value);
