@@ -41,8 +41,8 @@ namespace Server.Tests.Jobs
 
             var cut = RenderLayout(context);
             cut.WaitForAssertion(() => Assert.Contains("PDA02", cut.Markup), TimeSpan.FromSeconds(10));
-            cut.FindAll(".mud-list-item").First(e => e.TextContent.Contains("PDA02")).Click();
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "OK").Click();
+            await cut.InvokeAsync(() => cut.FindAll(".mud-list-item").First(e => e.TextContent.Contains("PDA02")).Click());
+            await cut.InvokeAsync(() => cut.FindAll("button").First(b => b.TextContent.Trim() == "OK").Click());
 
             cut.WaitForAssertion(() => Assert.Equal("PDA02", cut.Instance.CurrentTerminal?.Code), TimeSpan.FromSeconds(10));
             cut.WaitForAssertion(() => Assert.Contains("página", cut.Markup));
@@ -57,11 +57,12 @@ namespace Server.Tests.Jobs
             await using var context = new ClientContext(_server);
             StoredTerminal(context, PDA01);
             var cut = RenderLayout(context);
-            cut.WaitForElement("button[aria-label='Definições do terminal']", TimeSpan.FromSeconds(10)).Click();
+            cut.WaitForElement("button[aria-label='Definições do terminal']", TimeSpan.FromSeconds(10));
+            await cut.InvokeAsync(() => cut.Find("button[aria-label='Definições do terminal']").Click());
             cut.WaitForAssertion(() => Assert.Contains("Definições do terminal PDA01", cut.Markup), TimeSpan.FromSeconds(10));
             var palletReport = cut.FindComponents<MudBlazor.MudSelect<string>>()[0].Instance;
             await cut.InvokeAsync(() => palletReport.ValueChanged.InvokeAsync("Etiqueta Palete Exportação"));
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Gravar").Click();
+            await cut.InvokeAsync(() => cut.FindAll("button").First(b => b.TextContent.Trim() == "Gravar").Click());
 
             cut.WaitForAssertion(() => Assert.DoesNotContain("Definições do terminal PDA01", cut.Markup), TimeSpan.FromSeconds(10));
             var saved = await context.Get<ITerminalService>().FindByIdAsync(PDA01);
@@ -83,7 +84,7 @@ namespace Server.Tests.Jobs
                 var card = cut.FindAll(".mud-paper").First(e => e.TextContent.Contains("Transferências abertas"));
                 Assert.Contains(openGTs.ToString(), card.QuerySelector(".mud-chip")!.TextContent);
             });
-            cut.FindAll(".mud-paper").First(e => e.TextContent.Contains("Produção")).Click();
+            await cut.InvokeAsync(() => cut.FindAll(".mud-paper").First(e => e.TextContent.Contains("Produção")).Click());
             Assert.EndsWith("/scan-terminal/ProductionRuns", context.Get<NavigationManager>().Uri);
         }
 
@@ -99,9 +100,9 @@ namespace Server.Tests.Jobs
             await cut.InvokeAsync(() => cut.Instance.OnTextInput("GTA000001"));
             cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/Documents/GT/GTA000001", navigation.Uri), TimeSpan.FromSeconds(10));
 
-            cut.Find("button[aria-label='Ler código']").Click();
-            cut.Find(".mud-paper input").Input("GTA000002");
-            cut.Find(".mud-paper input").KeyDown(new KeyboardEventArgs { Key = "Enter", Code = "Enter" });
+            await cut.InvokeAsync(() => cut.Find("button[aria-label='Ler código']").Click());
+            await cut.InvokeAsync(() => cut.Find(".mud-paper input").Input("GTA000002"));
+            await cut.InvokeAsync(() => cut.Find(".mud-paper input").KeyDown(new KeyboardEventArgs { Key = "Enter", Code = "Enter" }));
             cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/Documents/GT/GTA000002", navigation.Uri), TimeSpan.FromSeconds(10));
         }
     }
