@@ -101,6 +101,7 @@ namespace Server.Tests.Jobs
             cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/Documents/GT/GTA000001", navigation.Uri), TimeSpan.FromSeconds(10));
 
             await cut.InvokeAsync(() => cut.Find("button[aria-label='Ler código']").Click());
+            cut.WaitForElement(".mud-paper input", TimeSpan.FromSeconds(10));
             await cut.InvokeAsync(() => cut.Find(".mud-paper input").Input("GTA000002"));
             await cut.InvokeAsync(() => cut.Find(".mud-paper input").KeyDown(new KeyboardEventArgs { Key = "Enter", Code = "Enter" }));
             cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/Documents/GT/GTA000002", navigation.Uri), TimeSpan.FromSeconds(10));

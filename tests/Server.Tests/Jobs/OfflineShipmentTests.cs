@@ -69,9 +69,10 @@ namespace Server.Tests.Jobs
             await cut.InvokeAsync(() => cut.Instance.OnTextInput("OEC000001"));
             cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/offline-shipments/OEC000001", navigation.Uri), Wait);
 
-            cut.Find("button[aria-label='Ler código']").Click();
-            cut.Find(".mud-paper input").Input("OEB000002");
-            cut.Find(".mud-paper input").KeyDown(new KeyboardEventArgs { Key = "Enter", Code = "Enter" });
+            await cut.InvokeAsync(() => cut.Find("button[aria-label='Ler código']").Click());
+            cut.WaitForElement(".mud-paper input", Wait);
+            await cut.InvokeAsync(() => cut.Find(".mud-paper input").Input("OEB000002"));
+            await cut.InvokeAsync(() => cut.Find(".mud-paper input").KeyDown(new KeyboardEventArgs { Key = "Enter", Code = "Enter" }));
             cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/offline-shipments/OEB000002", navigation.Uri), Wait);
             Assert.Empty(cut.FindAll(".mud-paper input"));
 
