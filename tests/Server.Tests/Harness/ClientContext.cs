@@ -1,4 +1,5 @@
 using Bunit;
+using Server.Client.Layout;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Shared.Client.Interfaces;
@@ -22,6 +23,13 @@ namespace Server.Tests.Harness
         public ApiServerFixture Server { get; }
 
         public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
+
+        /// <summary>Renders the app's layout with <paramref name="body"/> as its page, with the terminal id the app remembers in local storage.</summary>
+        public IRenderedComponent<MainLayout> RenderApp(Guid? storedTerminalId, RenderFragment body)
+        {
+            JSInterop.Setup<string?>(i => i.Identifier == "localStorage.getItem").SetResult(storedTerminalId is null ? null : $"\"{storedTerminalId}\"");
+            return Render<MainLayout>(p => p.Add(x => x.Body, body));
+        }
 
         /// <summary>Connects the app's hub client as the given terminal, as the layout does once a terminal is chosen.</summary>
         public async Task ConnectAsync(Guid? terminalId)

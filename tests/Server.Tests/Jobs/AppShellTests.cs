@@ -20,26 +20,14 @@ namespace Server.Tests.Jobs
 
         public AppShellTests(ApiServerFixture server) => _server = server;
 
-        private static void StoredTerminal(ClientContext context, Guid? terminalId)
-        {
-            context.JSInterop.Setup<string?>(i => i.Identifier == "localStorage.getItem")
-                .SetResult(terminalId is null ? null : $"\"{terminalId}\"");
-        }
-
-        private static IRenderedComponent<MainLayout> RenderLayout(ClientContext context, RenderFragment? body = null)
-        {
-            return context.Render<MainLayout>(p => p.Add(x => x.Body, body ?? (b => b.AddContent(0, "página"))));
-        }
-
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
         public async Task A_terminal_is_picked_when_none_or_no_handheld_is_stored_and_then_remembered(bool storedPrintStation)
         {
             await using var context = new ClientContext(_server);
-            StoredTerminal(context, storedPrintStation ? PrintStation : null);
 
-            var cut = RenderLayout(context);
+            var cut = context.RenderApp(storedPrintStation ? PrintStation : null, b => b.AddContent(0, "página"));
             cut.WaitForAssertion(() => Assert.Contains("PDA02", cut.Markup), TimeSpan.FromSeconds(10));
             await cut.InvokeAsync(() => cut.FindAll(".mud-list-item").First(e => e.TextContent.Contains("PDA02")).Click());
             await cut.InvokeAsync(() => cut.FindAll("button").First(b => b.TextContent.Trim() == "OK").Click());
@@ -55,8 +43,7 @@ namespace Server.Tests.Jobs
         public async Task Terminal_settings_are_saved_and_the_current_terminal_reloaded()
         {
             await using var context = new ClientContext(_server);
-            StoredTerminal(context, PDA01);
-            var cut = RenderLayout(context);
+            var cut = context.RenderApp(PDA01, b => b.AddContent(0, "página"));
             cut.WaitForElement("button[aria-label='Definições do terminal']", TimeSpan.FromSeconds(10));
             await cut.InvokeAsync(() => cut.Find("button[aria-label='Definições do terminal']").Click());
             cut.WaitForAssertion(() => Assert.Contains("Definições do terminal PDA01", cut.Markup), TimeSpan.FromSeconds(10));
@@ -74,8 +61,7 @@ namespace Server.Tests.Jobs
         public async Task Home_shows_a_card_per_operation_with_its_count()
         {
             await using var context = new ClientContext(_server);
-            StoredTerminal(context, PDA01);
-            var cut = RenderLayout(context, b => { b.OpenComponent<Home>(0); b.CloseComponent(); });
+            var cut = context.RenderApp(PDA01, b => { b.OpenComponent<Home>(0); b.CloseComponent(); });
             cut.WaitForAssertion(() => Assert.Contains("Transferências abertas", cut.Markup), TimeSpan.FromSeconds(10));
             var openGTs = await context.Get<IDocumentService>().GetCountAsync(new DocumentFilter { DocumentTypeId = DocumentType.GTId, DocumentStatusIds = [DocumentStatus.OpenId] });
 
@@ -92,8 +78,7 @@ namespace Server.Tests.Jobs
         public async Task Scanned_text_reaches_the_page_from_the_key_listener_and_from_manual_entry()
         {
             await using var context = new ClientContext(_server);
-            StoredTerminal(context, PDA01);
-            var cut = RenderLayout(context, b => { b.OpenComponent<DocumentList>(0); b.AddAttribute(1, "DocType", "GT"); b.CloseComponent(); });
+            var cut = context.RenderApp(PDA01, b => { b.OpenComponent<DocumentList>(0); b.AddAttribute(1, "DocType", "GT"); b.CloseComponent(); });
             cut.WaitForAssertion(() => Assert.Contains("GT A/1", cut.Markup), TimeSpan.FromSeconds(10));
             var navigation = context.Get<NavigationManager>();
 

@@ -54,14 +54,13 @@ namespace Server.Tests.Jobs
 
         private static IRenderedComponent<MainLayout> Open(ClientContext context, string docType, string barcode)
         {
-            context.JSInterop.Setup<string?>(i => i.Identifier == "localStorage.getItem").SetResult($"\"{PDA01}\"");
-            var cut = context.Render<MainLayout>(p => p.Add(x => x.Body, b =>
+            var cut = context.RenderApp(PDA01, b =>
             {
                 b.OpenComponent<DocumentEdit>(0);
                 b.AddAttribute(1, nameof(DocumentEdit.DocTypeCode), docType);
                 b.AddAttribute(2, nameof(DocumentEdit.Barcode), barcode);
                 b.CloseComponent();
-            }));
+            });
             // Loaded: the title names the document and the layout's loader is gone.
             cut.WaitForAssertion(() => Assert.Matches($"{barcode[..2]} {barcode[2]}/{int.Parse(barcode[3..])}\\s+(REDAGAVIMAS|PERŽIŪRA)", cut.Markup), Wait);
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-overlay")), Wait);

@@ -24,8 +24,7 @@ namespace Server.Tests.Jobs
         private static IRenderedComponent<MainLayout> RenderPage<TPage>(ClientContext context, Guid terminalId, string parameter, string value)
             where TPage : IComponent
         {
-            context.JSInterop.Setup<string?>(i => i.Identifier == "localStorage.getItem").SetResult($"\"{terminalId}\"");
-            return context.Render<MainLayout>(p => p.Add(x => x.Body, b => { b.OpenComponent<TPage>(0); b.AddAttribute(1, parameter, value); b.CloseComponent(); }));
+            return context.RenderApp(terminalId, b => { b.OpenComponent<TPage>(0); b.AddAttribute(1, parameter, value); b.CloseComponent(); });
         }
 
         private static void Click(IRenderedComponent<MainLayout> cut, string selector, string text)

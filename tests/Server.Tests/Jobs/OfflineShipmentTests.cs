@@ -22,8 +22,7 @@ namespace Server.Tests.Jobs
 
         private static IRenderedComponent<MainLayout> RenderPage<TPage>(ClientContext context, string? barcode = null) where TPage : IComponent
         {
-            context.JSInterop.Setup<string?>(i => i.Identifier == "localStorage.getItem").SetResult("\"7e000000-0000-4000-8000-000000000001\"");
-            return context.Render<MainLayout>(p => p.Add(x => x.Body, Page<TPage>(barcode)));
+            return context.RenderApp(new Guid("7e000000-0000-4000-8000-000000000001"), Page<TPage>(barcode));
         }
 
         private static RenderFragment Page<TPage>(string? barcode) where TPage : IComponent => b =>

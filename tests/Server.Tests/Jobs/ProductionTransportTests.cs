@@ -27,13 +27,12 @@ namespace Server.Tests.Jobs
         private static IRenderedComponent<MainLayout> RenderPage<TPage>(ClientContext context, Action<RenderTreeBuilder>? parameters = null)
             where TPage : IComponent
         {
-            context.JSInterop.Setup<string?>(i => i.Identifier == "localStorage.getItem").SetResult($"\"{PDA03}\"");
-            var cut = context.Render<MainLayout>(p => p.Add(x => x.Body, b =>
+            var cut = context.RenderApp(PDA03, b =>
             {
                 b.OpenComponent<TPage>(0);
                 parameters?.Invoke(b);
                 b.CloseComponent();
-            }));
+            });
             cut.WaitForAssertion(() => Assert.Equal("PDA03", cut.Instance.CurrentTerminal?.Code), Wait);
             return cut;
         }
