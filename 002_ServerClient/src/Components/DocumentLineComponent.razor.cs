@@ -86,7 +86,8 @@ public partial class DocumentLineComponent : ComponentBase
     {
         DialogOptions dialogOptions = new() { Position = DialogPosition.TopCenter, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = true };
         DialogParameters<QualityControlDialog> dialogParameters = [];
-        dialogParameters.Add(x => x.DummyQualityControlModel, DummyQualityControlModel);
+        // The dialog edits a copy, so only OK's result is taken.
+        dialogParameters.Add(x => x.DummyQualityControlModel, DummyQualityControlModel.GetClone());
 
         var test = await DialogService.ShowAsync<QualityControlDialog>(null, dialogParameters, dialogOptions);
         var result = await test.Result;

@@ -56,6 +56,8 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         }
 
         documentModel = new DocumentModel(document);
+        // Selection is by reference: point it at the reloaded line of the same product.
+        selectedLine = documentModel.DocumentLines.FirstOrDefault(dl => selectedLine != null && dl.Product.Id == selectedLine.Product.Id);
 
         if (isLocked)
         {
@@ -287,7 +289,8 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
         var documentLine = data.Item1;
         var documentLineAllocation = data.Item2;
 
-        var result = await ShowDocumentLineAllocationDetailDialog(documentLineAllocation.GetEntity(), documentLine.GetEntity());
+        // The dialog edits a copy, so Cancelar leaves the allocation as it was.
+        var result = await ShowDocumentLineAllocationDetailDialog(documentLineAllocation.GetEntity().GetClone()!, documentLine.GetEntity());
 
         if (result != null)
         {

@@ -245,6 +245,8 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                 foreach (var documentLine in documentModel.DocumentLines)
                 {
                     __builder.OpenComponent<DocumentLineComponent>(80);
+                    // Keyed by its line, so a line's component (and its quality-control mark) stays with it.
+                    __builder.SetKey(documentLine);
                     __builder.AddComponentParameter(81, "OperationType", (object)RuntimeHelpers.TypeCheck<OperationType>(documentModel.DocumentType.OperationType));
                     __builder.AddComponentParameter(82, "DocumentLine", (object)RuntimeHelpers.TypeCheck<DocumentLineModel>(documentLine));
                     __builder.AddComponentParameter(83, "OnDocumentLineAllocationDeleted", (object)new Action<DocumentLineModel>(HandleDocumentLineAllocationDeleted));

@@ -571,9 +571,9 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
     {
         using IDisposable? busyStack = LayoutService.BeginBusy();
 
-        // Only allocations that already have a handling unit identifier are packed. They are
-        // grouped by HandlingUnitId, and each group gets a fresh SSCC code that replaces the
-        // identifier.
+        // Only allocations that already have a handling unit identifier (the pallet number the
+        // user types) are packed. They are grouped by that identifier, and each group gets a fresh
+        // SSCC code that replaces it.
         List<OfflineShipmentLineAllocationModel> packedLines = offlineShipmentModel!.OfflineShipmentLines.SelectMany(l => l.OfflineShipmentLineAllocations)
                 .Where(d => !string.IsNullOrWhiteSpace(d.HandlingUnitIdentifier))
                 .ToList();
@@ -584,7 +584,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
             return;
         }
 
-        var groups = packedLines.GroupBy(d => d.HandlingUnitId).Select(x => x.ToList());
+        var groups = packedLines.GroupBy(d => d.HandlingUnitIdentifier).Select(x => x.ToList());
 
         List<string> palletIdentifiers = [];
 

@@ -200,6 +200,8 @@ namespace Server.Tests.Jobs
             await using var context = new ClientContext(_server);
             var cut = Open(context, "GT", document.Barcode!);
             await Do(cut, () => cut.Find("div[style*='border-left']").Click());
+            // Saving reloads the document: the selection follows the reloaded line.
+            await Save(cut);
 
             await ScanAsync(context, cut, "L000102");
             cut.WaitForAssertion(() => Assert.Contains("Quantidade", cut.Find(".mud-dialog").TextContent), Wait);
@@ -269,6 +271,12 @@ namespace Server.Tests.Jobs
             cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("div[style*='cursor: pointer']").Count), Wait);
             await Do(cut, () => cut.FindAll("div[style*='cursor: pointer']")[0].Click());
             cut.WaitForAssertion(() => cut.FindComponent<MudNumericField<decimal>>(), Wait);
+            await Do(cut, () => cut.FindComponents<MudTextField<string>>().Single(f => f.Instance.Label == "Lote do fornecedor").Find("input").Input("X-9"));
+            await Confirm(cut, "Cancelar");
+            cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-dialog")), Wait);
+            Assert.DoesNotContain("X-9", cut.Markup);
+            await Do(cut, () => cut.FindAll("div[style*='cursor: pointer']")[0].Click());
+            cut.WaitForAssertion(() => cut.FindComponent<MudNumericField<decimal>>(), Wait);
             await Do(cut, () => cut.FindComponent<MudNumericField<decimal>>().Find("input").Change("40"));
             await Confirm(cut);
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-dialog")), Wait);
@@ -332,6 +340,13 @@ namespace Server.Tests.Jobs
         {
             await using var context = new ClientContext(_server);
             var cut = Open(context, "GT", "GTA000001");
+            Assert.Contains(Colors.Red.Darken1, cut.Find("button[aria-label='Controlo de qualidade']").GetAttribute("style"));
+
+            await Do(cut, () => cut.Find("button[aria-label='Controlo de qualidade']").Click());
+            cut.WaitForAssertion(() => Assert.Contains("Parâmetro 5", cut.Markup), Wait);
+            await Do(cut, () => cut.FindComponent<MudSwitch<bool>>().Find("input").Change(true));
+            await Confirm(cut, "Cancelar");
+            cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-dialog")), Wait);
             Assert.Contains(Colors.Red.Darken1, cut.Find("button[aria-label='Controlo de qualidade']").GetAttribute("style"));
 
             await Do(cut, () => cut.Find("button[aria-label='Controlo de qualidade']").Click());

@@ -106,7 +106,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task A_scanned_pallet_is_packed_into_a_new_sscc_saved_and_its_label_printed()
+        public async Task Scanned_allocations_are_packed_into_a_new_sscc_per_pallet_number_saved_and_their_labels_printed()
         {
             await using var context = new ClientContext(_server);
             var cut = RenderPage<OfflineShipmentEdit>(context, "OEA000002");
@@ -118,16 +118,31 @@ namespace Server.Tests.Jobs
             Field(cut, "Palete").Change("1");
             Click(cut, "OK");
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-dialog")), Wait);
+            // The product's code adds one more unit, put on pallet 2.
+            await cut.InvokeAsync(() => cut.Instance.OnTextInput("5601234000122"));
+            cut.WaitForAssertion(() => Assert.Contains("Palete", cut.Markup), Wait);
+            Field(cut, "Lote").Change("L000102");
+            Field(cut, "Palete").Change("2");
+            Click(cut, "OK");
+            cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-dialog")), Wait);
             cut.Find("button[aria-label='Acondicionar']").Click();
 
-            cut.WaitForAssertion(() => Assert.Contains("offline-pallet-labels", File.ReadAllText(_server.PrintLog)), Wait);
-            var allocation = (await ReadBackAsync(context, "OEA000002")).OfflineShipmentLines.Single(l => l.ProductId == new Guid("9d000000-0000-4000-8000-000000000001")).OfflineShipmentLineAllocations.Single();
-            Assert.Equal(1440m, allocation.Quantity);
-            Assert.Matches("^05601234\\d{10}$", allocation.HandlingUnitIdentifier);
-            Assert.True(Gs1Util.HasValidCheckDigit(allocation.HandlingUnitIdentifier));
+            // The second label prints after the page's last render: the log is polled.
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(_server.PrintLog) && File.ReadAllLines(_server.PrintLog).Count(l => l.Contains("offline-pallet-labels")) == 2, Wait));
+            var allocations = (await ReadBackAsync(context, "OEA000002")).OfflineShipmentLines.Single(l => l.ProductId == new Guid("9d000000-0000-4000-8000-000000000001")).OfflineShipmentLineAllocations;
+            Assert.Equal([1440m, 1m], allocations.Select(a => a.Quantity));
+            Assert.Equal(2, allocations.Select(a => a.HandlingUnitIdentifier).Distinct().Count());
+            foreach (var packed in allocations)
+            {
+                Assert.Matches("^05601234\\d{10}$", packed.HandlingUnitIdentifier);
+                Assert.True(Gs1Util.HasValidCheckDigit(packed.HandlingUnitIdentifier));
+                Assert.Contains(File.ReadAllLines(_server.PrintLog), l => l.Contains("offline-pallet-labels") && l.EndsWith($"labels={packed.HandlingUnitIdentifier}"));
+            }
 
+            // The print button prints the last (highest) SSCC again.
+            var last = allocations.Max(a => a.HandlingUnitIdentifier);
             cut.Find("button[aria-label='Imprimir etiqueta']").Click();
-            cut.WaitForAssertion(() => Assert.Equal(2, File.ReadAllLines(_server.PrintLog).Count(l => l.Contains("of=OE A/2") && l.EndsWith($"labels={allocation.HandlingUnitIdentifier}"))), Wait);
+            cut.WaitForAssertion(() => Assert.Equal(2, File.ReadAllLines(_server.PrintLog).Count(l => l.Contains("of=OE A/2") && l.EndsWith($"labels={last}"))), Wait);
         }
 
         [Fact]
