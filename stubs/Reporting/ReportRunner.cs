@@ -1,5 +1,5 @@
 // Stand-in for the report renderer/printer library, written for this project (not the real library):
-// it renders the report as plain text and "prints" it by appending it to a file or the console.
+// it renders the report as plain text and "prints" it by appending it to a file, or in the browser to its console.
 using System.Globalization;
 using System.Text;
 
@@ -12,14 +12,15 @@ namespace Reporting
         /// <summary>
         /// Renders <paramref name="report"/> as text (header, lines, a quantity total when
         /// <paramref name="useAmountSummary"/> is set, and the footer text) and appends it to the file at
-        /// <see cref="PrinterConfiguration.PrinterPath"/>, or writes it to the console when there is no printer.
+        /// <see cref="PrinterConfiguration.PrinterPath"/>, or writes it to the console when there is no printer or
+        /// it runs in the browser, where a file would only land in the tab's memory.
         /// </summary>
         public static async Task RunReportAsync(DocumentReportCsharp report, bool useAmountSummary, PrinterConfiguration? printer)
         {
             ArgumentNullException.ThrowIfNull(report);
             string text = Render(report, useAmountSummary);
 
-            if (string.IsNullOrWhiteSpace(printer?.PrinterPath))
+            if (string.IsNullOrWhiteSpace(printer?.PrinterPath) || OperatingSystem.IsBrowser())
             {
                 Console.WriteLine(text);
                 return;

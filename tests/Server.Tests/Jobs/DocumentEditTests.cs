@@ -311,7 +311,7 @@ namespace Server.Tests.Jobs
 
         [Theory]
         [InlineData("EX", "Finalizar", DocumentStatus.Finished, true)]
-        [InlineData("GT", "Em Trânsito", DocumentStatus.InTransit, false)]
+        [InlineData("GT", "Em Trânsito", DocumentStatus.InTransit, true)]
         [InlineData("GT", "Cancelar", DocumentStatus.Canceled, false)]
         public async Task Job13_closing_actions_save_the_status_print_outgoing_documents_and_go_back(string docType, string action, string status, bool printed)
         {
