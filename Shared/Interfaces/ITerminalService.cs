@@ -5,9 +5,6 @@ namespace Shared.Interfaces
 {
     public interface ITerminalService
     {
-        /// <summary>Whether the API server can be reached (the hub is connected).</summary>
-        bool NetworkAvaliable { get; }
-
         Task<Terminal?> FindByIdAsync(Guid id, string[]? includes = null);
 
         Task<Terminal?> FindByIdAsync(Guid id, QueryStringParameters? parameters);

@@ -73,11 +73,7 @@ namespace ApiServer
 
             OfflineShipment entity = Read(() => _store.Copy(_store.Get<OfflineShipment>(id)!, ["Customer", "OriginLocation"]));
             await SendEventAsync(Clients.All, new EntityChangedEvent<OfflineShipment, Guid> { SyncId = SyncId, Id = id, EventType = created ? DbEventType.Created : DbEventType.Updated });
-            if (created)
-            {
-                await SendEventAsync(Clients.All, new EntityCreatedEvent<OfflineShipment, Guid> { SyncId = SyncId, Entity = entity });
-            }
-            else
+            if (!created)
             {
                 await SendEventAsync(Clients.All, new EntityUpdatedEvent<OfflineShipment, Guid> { SyncId = SyncId, Entity = entity });
             }

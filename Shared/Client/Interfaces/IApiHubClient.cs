@@ -3,8 +3,6 @@ namespace Shared.Client.Interfaces
     /// <summary>Calls the API server's hub methods over the <see cref="IApiClient"/> connection.</summary>
     public interface IApiHubClient
     {
-        bool IsConnected { get; }
-
         Task<T> InvokeAsync<T>(string method, params object?[] args);
 
         Task InvokeAsync(string method, params object?[] args);

@@ -23,8 +23,6 @@ namespace Shared.Client.Network
             }
         }
 
-        public bool IsConnected => _apiClient.IsConnected;
-
         public async Task<T> InvokeAsync<T>(string method, params object?[] args)
         {
             HubConnection connection = await GetConnectionAsync();

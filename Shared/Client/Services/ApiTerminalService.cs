@@ -12,8 +12,6 @@ namespace Shared.Client.Services
         {
         }
 
-        public bool NetworkAvaliable => Hub.IsConnected;
-
         public Task<Terminal?> FindByIdAsync(Guid id, string[]? includes = null) =>
             Hub.InvokeAsync<Terminal?>("Terminal_FindByIdAsync", id, includes);
 

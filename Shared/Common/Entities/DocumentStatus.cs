@@ -4,7 +4,6 @@ namespace Shared.Common.Entities
     {
         public const string Draft = "draft";
         public const string Open = "O";
-        public const string Confirmed = "confirmed";
         public const string InTransit = "intransit";
         public const string Finished = "finished";
         public const string Canceled = "canceled";

@@ -8,11 +8,6 @@ namespace Shared.Common.Models
         private readonly string? _code;
         private readonly List<CustomerAddress> _customerAddresses;
 
-        public CustomerModel()
-            : this(new Customer())
-        {
-        }
-
         public CustomerModel(Customer customer)
         {
             Id = customer.Id;

@@ -28,11 +28,6 @@ namespace Shared.Common.Models
         private Guid? _carrierId;
         private bool _isLocked;
 
-        public OfflineShipmentModel()
-            : this(new OfflineShipment())
-        {
-        }
-
         public OfflineShipmentModel(OfflineShipment offlineShipment)
         {
             _id = offlineShipment.Id;

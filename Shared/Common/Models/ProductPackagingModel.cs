@@ -7,11 +7,6 @@ namespace Shared.Common.Models
     {
         private readonly ProductPackaging _productPackaging;
 
-        public ProductPackagingModel()
-            : this(new ProductPackaging())
-        {
-        }
-
         public ProductPackagingModel(ProductPackaging productPackaging)
         {
             _productPackaging = new ProductPackaging

@@ -54,19 +54,6 @@ namespace Shared.Common.Models
             private set => SetProperty(ref _documentTypeId, value);
         }
 
-        /// <summary>The location the rule applies to; null for every location.</summary>
-        public Location? Location
-        {
-            get => _location;
-            set
-            {
-                if (SetProperty(ref _location, value))
-                {
-                    LocationId = value?.Id;
-                }
-            }
-        }
-
         public Guid? LocationId
         {
             get => _locationId;

@@ -29,11 +29,6 @@ namespace Shared.Common.Models
         private string? _packagingLabelPrinter;
         private string? _packagingLabelReport;
 
-        public TerminalModel()
-            : this(new Terminal())
-        {
-        }
-
         public TerminalModel(Terminal terminal)
         {
             Id = terminal.Id;

@@ -1,4 +1,3 @@
-using System.Text;
 using Shared.Common.ValueObjects;
 
 namespace Shared.Common.Utils
@@ -8,7 +7,7 @@ namespace Shared.Common.Utils
     {
         /// <summary>
         /// The readable name of an operation type for the document's tag bar, e.g. "Entrada" for incoming. An
-        /// unknown code is split into words ("crossDock" -> "Cross dock"); null gives an empty text.
+        /// unknown code is shown as it is; null gives an empty text.
         /// </summary>
         public static string SplitOperationDescription(OperationType? operationType)
         {
@@ -37,39 +36,7 @@ namespace Shared.Common.Utils
                 return "Transferência externa";
             }
 
-            return SplitWords(operationType.Code);
-        }
-
-        private static string SplitWords(string? code)
-        {
-            if (string.IsNullOrWhiteSpace(code))
-            {
-                return string.Empty;
-            }
-
-            var text = new StringBuilder(code.Length + 4);
-            for (int i = 0; i < code.Length; i++)
-            {
-                char c = code[i];
-                if (c is '_' or '-' or ' ')
-                {
-                    if (text.Length > 0 && text[^1] != ' ')
-                    {
-                        text.Append(' ');
-                    }
-
-                    continue;
-                }
-
-                if (char.IsUpper(c) && text.Length > 0 && text[^1] != ' ' && !char.IsUpper(code[i - 1]))
-                {
-                    text.Append(' ');
-                }
-
-                text.Append(text.Length == 0 ? char.ToUpperInvariant(c) : char.ToLowerInvariant(c));
-            }
-
-            return text.ToString().Trim();
+            return operationType.Code ?? string.Empty;
         }
     }
 }

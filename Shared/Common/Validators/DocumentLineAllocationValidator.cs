@@ -1,5 +1,4 @@
 using Shared.Common.Entities;
-using Shared.Common.Models;
 
 namespace Shared.Common.Validators
 {
@@ -42,11 +41,6 @@ namespace Shared.Common.Validators
             {
                 yield return new ValidationFailure(nameof(DocumentLineAllocation.Lot), "Lote não definido");
             }
-        }
-
-        protected override DocumentLineAllocation? ToInstance(object model)
-        {
-            return model is DocumentLineAllocationModel allocationModel ? allocationModel.GetEntity() : base.ToInstance(model);
         }
     }
 }

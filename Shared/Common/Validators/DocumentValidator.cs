@@ -1,5 +1,4 @@
 using Shared.Common.Entities;
-using Shared.Common.Models;
 using Shared.Common.ValueObjects;
 
 namespace Shared.Common.Validators
@@ -37,19 +36,9 @@ namespace Shared.Common.Validators
             return new ValidationResult(GetHeaderFailures(document));
         }
 
-        public ValidationResult ValidateLines(Document document)
-        {
-            return new ValidationResult(GetLineFailures(document));
-        }
-
         protected override IEnumerable<ValidationFailure> GetFailures(Document document)
         {
             return GetHeaderFailures(document).Concat(GetLineFailures(document));
-        }
-
-        protected override Document? ToInstance(object model)
-        {
-            return model is DocumentModel documentModel ? documentModel.GetEntity() : base.ToInstance(model);
         }
 
         private static IEnumerable<ValidationFailure> GetHeaderFailures(Document document)

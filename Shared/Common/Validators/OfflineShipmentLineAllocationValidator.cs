@@ -1,5 +1,4 @@
 using Shared.Common.Entities;
-using Shared.Common.Models;
 
 namespace Shared.Common.Validators
 {
@@ -27,11 +26,6 @@ namespace Shared.Common.Validators
             {
                 yield return new ValidationFailure(nameof(OfflineShipmentLineAllocation.LotCode), "Lote não definido");
             }
-        }
-
-        protected override OfflineShipmentLineAllocation? ToInstance(object model)
-        {
-            return model is OfflineShipmentLineAllocationModel allocationModel ? allocationModel.GetEntity() : base.ToInstance(model);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Shared.Common.Entities;
-using Shared.Common.Models;
 
 namespace Shared.Common.Validators
 {
@@ -17,11 +16,6 @@ namespace Shared.Common.Validators
             {
                 yield return new ValidationFailure(nameof(OfflineShipment.OriginLocation), "Local de origem não definido");
             }
-        }
-
-        protected override OfflineShipment? ToInstance(object model)
-        {
-            return model is OfflineShipmentModel offlineShipmentModel ? offlineShipmentModel.GetEntity() : base.ToInstance(model);
         }
     }
 }

@@ -1,7 +1,0 @@
-namespace Shared.Common.Enums
-{
-    public enum OperationTypeCode
-    {
-        Shipment, Receipt
-    }
-}
