@@ -71,10 +71,10 @@ namespace ApiServer
                 return (shipment.Id.Value, existing is null);
             });
 
-            OfflineShipment entity = Read(() => _store.Copy(_store.Get<OfflineShipment>(id)!, ["Customer", "OriginLocation"]));
             await SendEventAsync(Clients.All, new EntityChangedEvent<OfflineShipment, Guid> { SyncId = SyncId, Id = id, EventType = created ? DbEventType.Created : DbEventType.Updated });
             if (!created)
             {
+                OfflineShipment entity = Read(() => _store.Copy(_store.Get<OfflineShipment>(id)!, ["Customer", "OriginLocation"]));
                 await SendEventAsync(Clients.All, new EntityUpdatedEvent<OfflineShipment, Guid> { SyncId = SyncId, Entity = entity });
             }
 

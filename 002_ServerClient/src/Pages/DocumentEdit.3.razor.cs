@@ -57,7 +57,8 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 
         documentModel = new DocumentModel(document);
         // Selection is by reference: point it at the reloaded line of the same product.
-        selectedLine = documentModel.DocumentLines.FirstOrDefault(dl => selectedLine != null && dl.Product.Id == selectedLine.Product.Id);
+        Guid? selectedProductId = selectedLine?.Product.Id;
+        selectedLine = selectedProductId is null ? null : documentModel.DocumentLines.FirstOrDefault(dl => dl.Product.Id == selectedProductId);
 
         if (isLocked)
         {
