@@ -21,7 +21,7 @@ namespace PolyType.SourceGenerator
         {
             PolyType.SourceGenModel.SourceGenEnumTypeShape<global::Shared.Common.Enums.HandlingUnitIdentifierScheme, int> result = new()
             {
-                UnderlyingTypeFactory = static () => Int32,
+                UnderlyingTypeFactory = () => Int32,
                 Members = __CreateMemberDictionary_HandlingUnitIdentifierScheme(),
             };
 
