@@ -49,13 +49,12 @@ public class MudSelectItemExtended<T> : ComponentBase
 }
 
 /// <summary>
-/// A group of items: its ChildContent (a subheader and the items) as siblings in the list. Sticky and Style
-/// belong to the group's own header, which callers leave empty, so they change nothing here.
+/// A group of items: its ChildContent (a subheader and the items) as siblings in the list. Sticky belongs to
+/// the group's own header, which callers leave empty, so it changes nothing here.
 /// </summary>
 public class MudSelectItemGroupExtended<T> : ComponentBase
 {
     [Parameter] public bool Sticky { get; set; }
-    [Parameter] public string? Style { get; set; }
     [Parameter] public RenderFragment? ChildContent { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -39,7 +39,6 @@ public partial class LocationSelect : ComponentBase {
                 // lets Blazor's diff match each group by position.
                 builder.OpenComponent<MudSelectItemGroupExtended<Location>>(10);
                 builder.AddComponentParameter(11, "Sticky", StickyGroups);
-                builder.AddComponentParameter(12, "Style", "display:none");
                 builder.AddAttribute(13, "ChildContent", (RenderFragment)(groupBuilder => {
                     groupBuilder.OpenComponent<MudListSubheaderExtended<Location>>(14);
                     groupBuilder.AddComponentParameter(15, "Sticky", StickyGroups);

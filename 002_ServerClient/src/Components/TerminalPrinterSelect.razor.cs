@@ -66,9 +66,6 @@ namespace Server.Client.Components
 
                 builder.OpenComponent<MudSelectItemGroupExtended<Terminal>>(10);
                 builder.AddComponentParameter(11, "Sticky", StickyGroups);
-                // The group wrapper is hidden by style; the subheader and items inside it carry
-                // what the user sees.
-                builder.AddComponentParameter(12, "Style", "display:none");
                 builder.AddAttribute(13, "ChildContent", groupContent);
                 builder.CloseComponent();
             }

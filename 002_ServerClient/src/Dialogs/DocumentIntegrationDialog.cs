@@ -50,11 +50,11 @@ namespace Server.Client.Dialogs
                     // lands in the catch and closes the dialog.
                     var header = text[..equalIndex];
                     
-                    // Each count is read from one fixed character. For "mpQR,1,2=Data", [5..6]
-                    // gives "1" and [7..8] gives "2", so the header must keep this exact layout
-                    // with single-digit numbers.
-                    var partNumber = int.Parse(text[5..6]);
-                    var totalPartsNumber = int.Parse(text[7..8]);
+                    // The counts are the header's comma-separated fields: for "mpQR,1,12=Data"
+                    // the part is 1 of 12.
+                    var headerFields = header.Split(',');
+                    var partNumber = int.Parse(headerFields[1]);
+                    var totalPartsNumber = int.Parse(headerFields[2]);
                     
                     var data = text[(equalIndex + 1)..];
                     

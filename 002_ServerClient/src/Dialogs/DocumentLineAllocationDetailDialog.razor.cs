@@ -151,11 +151,11 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
     private void RefreshEggproducerCodes()
     {
         // Codes are listed only for lot-tracked products with an egg production system whose lot
-        // needs a producer code; Lot is dereferenced without a null check, so a lot must be set
-        // when these conditions are reached.
+        // needs a producer code; an allocation with no lot yet lists none.
         if (DocumentLineAllocation.Product.StockTrackingType!.Code == "lot" &&
             Document.DocumentType!.OperationType != OperationType.Outgoing &&
-            DocumentLineAllocation.Lot!.EggProducerCodeRequirement != PropertyRequirement.NotNeeded &&
+            DocumentLineAllocation.Lot != null &&
+            DocumentLineAllocation.Lot.EggProducerCodeRequirement != PropertyRequirement.NotNeeded &&
             DocumentLineAllocation.Product.EggProductionSystem != null)
         {
             EggProductionSystem eggProductionSystem = DocumentLineAllocation.Product.EggProductionSystem;
@@ -277,12 +277,15 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
 
             Console.WriteLine($"DocumentLine.OrderedQuantity: {this.DocumentLine.OrderedQuantity}");
 
-            // The quantity is capped at the ordered quantity and raised to at least 1. When
-            // nothing is ordered (0) but a destination unit was set, the cap gives 0 and the floor
-            // lifts the result to 1.
+            // The quantity is capped at the ordered quantity, when there is one, and raised to at
+            // least 1. When nothing is ordered (0) but a destination unit was set, the handling
+            // unit's quantity is taken whole.
             if (this.DocumentLine.OrderedQuantity > 0 || this.DocumentLineAllocationModel.DestinationHandlingUnit is not null)
             {
-                baseQuantity = Math.Min(baseQuantity, this.DocumentLine.OrderedQuantity);
+                if (this.DocumentLine.OrderedQuantity > 0)
+                {
+                    baseQuantity = Math.Min(baseQuantity, this.DocumentLine.OrderedQuantity);
+                }
                 baseQuantity = Math.Max(baseQuantity, 1.0M);
                 this.DocumentLineAllocationModel.Quantity = baseQuantity;
             }

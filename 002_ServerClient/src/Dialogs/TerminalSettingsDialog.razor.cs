@@ -14,7 +14,7 @@ using Shared.Util;
 
 namespace Server.Client.Dialogs
 {
-    public partial class TerminalSettingsDialog
+    public partial class TerminalSettingsDialog : IDisposable
     {
         [CascadingParameter]
         private IMudDialogInstance MudDialog
@@ -39,6 +39,10 @@ namespace Server.Client.Dialogs
         public List<TerminalPrinter> TerminalPrinters = [];
         private Dictionary<TerminalModel, List<TerminalPrinter>> PrintersByTerminal = [];
         private TerminalPrinter? SelectedDocumentTerminalPrinter;
+        // Kept so that Dispose can detach the handlers when the dialog closes.
+        private Action<EntitiesChangedEvent<Terminal, Guid>>? _terminalsChangedHandler;
+        private Action<TerminalConnectedEvent>? _terminalConnectedHandler;
+        private Action<TerminalDisconnectedEvent>? _terminalDisconnectedHandler;
         public TerminalPrinter? SelectedPalletLabelTerminalPrinter;
         private TerminalPrinter? SelectedExpPalletLabelTerminalPrinter;
         public TerminalPrinter? SelectedPackagingLabelTerminalPrinter;
@@ -111,7 +115,7 @@ namespace Server.Client.Dialogs
                     RefreshPackagingLabelReports(false)
                 );
 
-                EntityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal, Guid>>(async empChanged =>
+                EntityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal, Guid>>(_terminalsChangedHandler = async empChanged =>
                 {
                     // Events carrying this session's SyncId come from this user's own saves and
                     // are ignored, so saving does not trigger a reload or warning here.
@@ -123,23 +127,28 @@ namespace Server.Client.Dialogs
                     {
                         return;
                     }
-                    // When another user deletes the terminal, the dialog closes without saving,
-                    // since there is no longer a record to update.
-                    if (empChanged.EventType == DbEventType.Deleted)
+                    // Like the connection events below, the rest runs through InvokeAsync, on the
+                    // renderer's dispatcher.
+                    await InvokeAsync(async () =>
                     {
-                        Snackbar.Add("Este terminal foi eliminado por outro utilizador e as suas alterações não serão gravadas!", Severity.Warning);
-                        MudDialog.Close();
-                        return;
-                    }
-                    // Reloading replaces TerminalModel and resets the three label printer
-                    // selections, so local unsaved edits are discarded in favour of the other
-                    // user's version.
-                    await LoadTerminalAsync(TerminalId);
-                    StateHasChanged();
-                    Snackbar.Add("O terminal foi alterado por outro utilizador!", Severity.Warning);
+                        // When another user deletes the terminal, the dialog closes without saving,
+                        // since there is no longer a record to update.
+                        if (empChanged.EventType == DbEventType.Deleted)
+                        {
+                            Snackbar.Add("Este terminal foi eliminado por outro utilizador e as suas alterações não serão gravadas!", Severity.Warning);
+                            MudDialog.Close();
+                            return;
+                        }
+                        // Reloading replaces TerminalModel and resets the three label printer
+                        // selections, so local unsaved edits are discarded in favour of the other
+                        // user's version.
+                        await LoadTerminalAsync(TerminalId);
+                        StateHasChanged();
+                        Snackbar.Add("O terminal foi alterado por outro utilizador!", Severity.Warning);
+                    });
                 });
 
-                EntityEventStore.RegisterHandler<TerminalConnectedEvent>(async arg =>
+                EntityEventStore.RegisterHandler<TerminalConnectedEvent>(_terminalConnectedHandler = async arg =>
                 {
                     if (arg.SyncId == LayoutService.SyncId)
                     {
@@ -157,7 +166,7 @@ namespace Server.Client.Dialogs
                         }
                     });
                 });
-                EntityEventStore.RegisterHandler<TerminalDisconnectedEvent>(async arg =>
+                EntityEventStore.RegisterHandler<TerminalDisconnectedEvent>(_terminalDisconnectedHandler = async arg =>
                 {
                     if (arg.SyncId == LayoutService.SyncId)
                     {
@@ -302,6 +311,16 @@ namespace Server.Client.Dialogs
             // TerminalModel is assigned only after the model is fully built, so the UI never
             // renders a half-filled rule list.
             TerminalModel = terminalModel;
+        }
+
+        /// <summary>
+        /// A closed dialog no longer follows terminal changes or connections.
+        /// </summary>
+        public void Dispose()
+        {
+            EntityEventStore.UnregisterHandler(_terminalsChangedHandler!);
+            EntityEventStore.UnregisterHandler(_terminalConnectedHandler!);
+            EntityEventStore.UnregisterHandler(_terminalDisconnectedHandler!);
         }
 
         public async Task RefreshTerminalPrinters(bool forceRefresh = true)

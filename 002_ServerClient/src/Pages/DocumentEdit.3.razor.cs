@@ -149,16 +149,16 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                 Product = selectedProductModel,
             };
             // The default unit option comes from the product's UomFrom. Incoming and outgoing
-            // documents replace it with the purchase or sales option, which may be null if the
-            // product has none, and the quantity conversion below then throws.
+            // documents replace it with the purchase or sales option, and keep it when the
+            // product has none.
             var selectedUomOption = documentLine.UomOptions.FirstOrDefault(uo => uo.Uom.Id == selectedProductModel.UomFrom.Id);
             if (documentModel.DocumentType.OperationType == OperationType.Incoming)
             {
-                selectedUomOption = documentLine.PurchaseUomOptions.FirstOrDefault(uo => uo.Uom.Id == selectedProductModel.PurchaseUomFrom?.Id);
+                selectedUomOption = documentLine.PurchaseUomOptions.FirstOrDefault(uo => uo.Uom.Id == selectedProductModel.PurchaseUomFrom?.Id) ?? selectedUomOption;
             }
             if (documentModel.DocumentType.OperationType == OperationType.Outgoing)
             {
-                selectedUomOption = documentLine.SalesUomOptions.FirstOrDefault(uo => uo.Uom.Id == selectedProductModel.SalesUomFrom?.Id);
+                selectedUomOption = documentLine.SalesUomOptions.FirstOrDefault(uo => uo.Uom.Id == selectedProductModel.SalesUomFrom?.Id) ?? selectedUomOption;
             }
             documentLine.SelectedUomOption = selectedUomOption;
             isDocumentLineNew = true;

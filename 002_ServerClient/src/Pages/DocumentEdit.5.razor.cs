@@ -214,9 +214,9 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                         return false;
 
                     Lot? lot = null;
-                    // A lot is looked up only when the box label has a GTIN; otherwise the product
-                    // loads without a lot.
-                    if (!string.IsNullOrWhiteSpace(parseResult.DraralixBoxQrData.Gtin))
+                    // A lot is looked up only when the box label has a lot code; otherwise the
+                    // product loads without a lot.
+                    if (!string.IsNullOrWhiteSpace(parseResult.DraralixBoxQrData.LotCode))
                     {
                         LotFilter filter = new LotFilter { ProductId = parseResult.ProductId, Code = parseResult.DraralixBoxQrData.LotCode };
                         var lots = await this.LotService.GetAllAsync(null, filter);

@@ -61,24 +61,28 @@ namespace Server.Client.Pages
 
             await RefreshDocuments();
 
-            // Any document change triggers a full reload of both lists. The task is discarded so
-            // the event handler returns without waiting.
-            EntityEventStore.RegisterHandler<EntityChangedEvent<Document, Guid>>(e =>
-            {
-                _ = RefreshDocuments(true);
-            });
-
-            // A change in holds also reloads both lists, so the holder shown beside each open
-            // document stays current.
-            EntityEventStore.RegisterHandler<DocumentLeaseChangedEvent>(e =>
-            {
-                _ = RefreshDocuments(true);
-            });
+            // Any document change triggers a full reload of both lists. A change in holds also
+            // reloads both lists, so the holder shown beside each open document stays current.
+            EntityEventStore.RegisterHandler<EntityChangedEvent<Document, Guid>>(HandleDocumentChanged);
+            EntityEventStore.RegisterHandler<DocumentLeaseChangedEvent>(HandleDocumentLeaseChanged);
 
             LayoutService.OnTextInputAction += HandleTextInputAction;
 
             isLoading = false;
             ChangeLoaderVisibility!(false);
+        }
+
+        /// <summary>
+        /// The reload's task is discarded so the event handler returns without waiting.
+        /// </summary>
+        private void HandleDocumentChanged(EntityChangedEvent<Document, Guid> e)
+        {
+            _ = RefreshDocuments(true);
+        }
+
+        private void HandleDocumentLeaseChanged(DocumentLeaseChangedEvent e)
+        {
+            _ = RefreshDocuments(true);
         }
 
         private async Task RefreshDocumentTypes()
@@ -232,8 +236,11 @@ namespace Server.Client.Pages
 
         public void Dispose()
         {
-            // Detaching stops the layout service from calling this page after it is disposed.
+            // Detaching stops the layout service and the event store from calling this page after
+            // it is disposed.
             LayoutService.OnTextInputAction -= HandleTextInputAction;
+            EntityEventStore.UnregisterHandler<EntityChangedEvent<Document, Guid>>(HandleDocumentChanged);
+            EntityEventStore.UnregisterHandler<DocumentLeaseChangedEvent>(HandleDocumentLeaseChanged);
         }
     }
 }

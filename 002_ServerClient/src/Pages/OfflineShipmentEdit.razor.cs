@@ -70,6 +70,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 
     // Stored actions
     private Func<string, Task>? _dialogTextInputHandler; // action to execute when handles text input
+    private Action<EntityUpdatedEvent<OfflineShipment, Guid>>? _offlineShipmentUpdatedHandler; // kept to be unregistered
 
     // --- UI Rules
     // Header
@@ -173,12 +174,17 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 
         await LoadDocumentAsync(Barcode);
 
-        // Only view mode reloads when the shipment is updated elsewhere. The reload is marshalled
-        // back through InvokeAsync onto the renderer.
+        // Only view mode reloads when the shipment on screen is updated elsewhere. The reload is
+        // marshalled back through InvokeAsync onto the renderer. Like the text input handler, the
+        // handler is removed first and again in DisposeAsync.
+        EntityEventStore.UnregisterHandler(_offlineShipmentUpdatedHandler!);
         if (isViewMode)
         {
-            EntityEventStore.RegisterHandler<EntityUpdatedEvent<OfflineShipment, Guid>>(evt =>
+            EntityEventStore.RegisterHandler<EntityUpdatedEvent<OfflineShipment, Guid>>(_offlineShipmentUpdatedHandler = evt =>
             {
+                if (evt.Entity.Id != offlineShipmentModel?.Id)
+                    return;
+
                 Task.Run(() => InvokeAsync(async () =>
                 {
                     await LoadOfflineShipmentAsync(evt.Entity.Id!.Value, false);
@@ -348,9 +354,9 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
 
             // Trim cero datasets
             offlineShipment.OfflineShipmentLines = offlineShipment.OfflineShipmentLines ?? [];
-            // Lines with no ordered quantity are dropped before saving, and so are their
-            // allocations. This includes extra products added with no order.
-            offlineShipment.OfflineShipmentLines = offlineShipment.OfflineShipmentLines.Where(o => o.OrderedQuantity > 0).ToList();
+            // Lines with neither an ordered nor a shipped quantity are dropped before saving; extra
+            // products added with no order are kept with their allocations.
+            offlineShipment.OfflineShipmentLines = offlineShipment.OfflineShipmentLines.Where(o => o.OrderedQuantity > 0 || o.Quantity > 0).ToList();
 
             // The shipment date is always reset to today on every save, including cancel.
             offlineShipment.ShipmentDate = DateTime.Today;
@@ -1035,5 +1041,6 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
     public async ValueTask DisposeAsync()
     {
         LayoutService.OnTextInputAction -= HandleTextInputAction;
+        EntityEventStore.UnregisterHandler(_offlineShipmentUpdatedHandler!);
     }
 }

@@ -73,10 +73,11 @@ namespace Server.Client.Pages
             await Task.WhenAll(RefreshOpenOfflineShipments(), RefreshPreviousOfflineShipments());
 
             // Event-driven reloads arrive outside Blazor's own render cycle, so they must request
-            // a render; the initial load relies on the render that follows OnInitializedAsync.
+            // a render, on the renderer's dispatcher; the initial load relies on the render that
+            // follows OnInitializedAsync.
             if (forceRefresh)
             {
-                StateHasChanged();
+                await InvokeAsync(StateHasChanged);
             }
         }
 
@@ -129,16 +130,25 @@ namespace Server.Client.Pages
             // ancestor supplies it.
             ChangeLoaderVisibility!(true);
 
-            await RefreshOfflineShipments();
+            try
+            {
+                await RefreshOfflineShipments();
 
-            // The returned task is discarded, so an exception thrown during this refresh is not
-            // observed here.
-            EntityEventStore.RegisterHandler<EntityChangedEvent<OfflineShipment, Guid>>(e => _ = RefreshOfflineShipments(true));
-            LayoutService.OnTextInputAction += OnBarcodeScanned;
-
-            isLoading = false;
-            ChangeLoaderVisibility!(false);
+                EntityEventStore.RegisterHandler<EntityChangedEvent<OfflineShipment, Guid>>(HandleOfflineShipmentChanged);
+                LayoutService.OnTextInputAction += OnBarcodeScanned;
+            }
+            finally
+            {
+                isLoading = false;
+                ChangeLoaderVisibility!(false);
+            }
         }
+
+        /// <summary>
+        /// The returned task is discarded, so an exception thrown during this refresh is not
+        /// observed here.
+        /// </summary>
+        private void HandleOfflineShipmentChanged(EntityChangedEvent<OfflineShipment, Guid> e) => _ = RefreshOfflineShipments(true);
 
         private async Task HandleTextInputAction((KeyboardEventArgs keyboardEvent, string text) args)
         {
@@ -188,12 +198,13 @@ namespace Server.Client.Pages
         }
 
         /// <summary>
-        /// The handler is detached and the shared layout state is reset so that this page's barcode
-        /// reader and settings action do not carry over to the next page.
+        /// The handlers are detached and the shared layout state is reset so that this page's
+        /// barcode reader, change handler and settings action do not carry over to the next page.
         /// </summary>
         void IDisposable.Dispose()
         {
             LayoutService.OnTextInputAction -= OnBarcodeScanned;
+            EntityEventStore.UnregisterHandler<EntityChangedEvent<OfflineShipment, Guid>>(HandleOfflineShipmentChanged);
             LayoutService.SetBarcodeReaderVisibility(false);
             LayoutService.SetBarcodeReaderBufferVisibility(false);
             LayoutService.SetTerminalSettingsClickAction(null);

@@ -214,13 +214,13 @@ public partial class OfflineShipmentNew : ComponentBase
 						offlineShipment.OfflineShipmentLines.Add(offlineShipmentLine);
 						lineNumber++;
 					}
-					// Cleared after the lines are built so a second confirm does not add the same
-					// order lines again; this also turns CanConfirm false unless a customer is
-					// set.
-					OriginDocument = null!;
 				}
 
 				Guid id = await OfflineShipmentService.SaveAsync(offlineShipment);
+				// Cleared only once the shipment is saved with the order lines, so a confirm
+				// after a failed save builds them again; this also turns CanConfirm false unless a
+				// customer is set.
+				OriginDocument = null!;
 				return id;
 			}
 		} catch (Exception ex) {

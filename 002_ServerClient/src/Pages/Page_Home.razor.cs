@@ -45,8 +45,7 @@ namespace Server.Client.Pages
         {
             // All seven counts are requested concurrently. Each task writes only its own field, so
             // their completion order doesn't matter. An exception from any of them propagates out
-            // of WhenAll, so the hide steps in OnInitializedAsync run only when every count
-            // succeeds.
+            // of WhenAll; the hide steps in OnInitializedAsync run all the same.
             await Task.WhenAll(
                 RefreshOpenGTs(),
                 RefreshInTransitGTs(),
@@ -58,8 +57,8 @@ namespace Server.Client.Pages
         }
 
         /// <summary>
-        /// The loader is shown before any request starts and hidden only after every count has
-        /// arrived. Rendering between these points still shows the zero defaults.
+        /// The loader is shown before any request starts and hidden once every count has arrived or
+        /// one has failed. Rendering between these points still shows the zero defaults.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
@@ -69,12 +68,17 @@ namespace Server.Client.Pages
             // Without one, this throws before any data is fetched.
             ChangeLoaderVisibility!.Invoke(true);
             
-            await RefreshDataAsync();
-
-            Console.WriteLine("Home.OnInitializedAsync - Setting IsLoading=false");
-            // Set loading state to false when data is loaded
-            ChangeLoaderVisibility!.Invoke(false);
-            isLoading = false;
+            try
+            {
+                await RefreshDataAsync();
+            }
+            finally
+            {
+                Console.WriteLine("Home.OnInitializedAsync - Setting IsLoading=false");
+                // Set loading state to false when data is loaded, or a request has failed
+                ChangeLoaderVisibility!.Invoke(false);
+                isLoading = false;
+            }
         }
 
         private async Task RefreshEXs()

@@ -57,10 +57,9 @@ public partial class ProductionRunPage : ComponentBase, IDisposable
 
     /// <summary>
     /// Header label for the run, in the form "#&lt;Number&gt; [&lt;product name&gt;]", for example
-    /// "#42 [Ovos M]". It reads productionRunModel without a null check, so it must only be
-    /// evaluated after a run has been loaded.
+    /// "#42 [Ovos M]"; before a run is loaded (or when none is found) it reads "# []".
     /// </summary>
-    private string OperationDescription => $"#{productionRunModel.Number} [{productionRunModel.PackagingProduct.Product.Name}]";
+    private string OperationDescription => $"#{productionRunModel?.Number} [{productionRunModel?.PackagingProduct.Product.Name}]";
 
     private readonly RenderFragment PageTitleContent = builder => builder.AddContent(3, "Produção");
 
@@ -287,6 +286,13 @@ public partial class ProductionRunPage : ComponentBase, IDisposable
 
     private async Task<bool> ProcessBarcode(string barcodeText)
     {
+        // A scan before the run and its replenishments have loaded, or after no run was found,
+        // has nothing to act on.
+        if (replenishments == null)
+        {
+            return false;
+        }
+
         foreach (var replenishment in replenishments)
         {
             foreach (var item in replenishment.Lines)

@@ -1,6 +1,7 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using MudBlazor.Extensions;
 using Server.Client.Layout;
 using Server.Client.Pages;
 using Server.Client.Services;
@@ -8,6 +9,7 @@ using Server.Tests.Harness;
 using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Interfaces;
+using Shared.Util;
 
 namespace Server.Tests.Jobs
 {
@@ -47,13 +49,25 @@ namespace Server.Tests.Jobs
             cut.WaitForElement("button[aria-label='Definições do terminal']", TimeSpan.FromSeconds(10));
             await cut.InvokeAsync(() => cut.Find("button[aria-label='Definições do terminal']").Click());
             cut.WaitForAssertion(() => Assert.Contains("Definições do terminal PDA01", cut.Markup), TimeSpan.FromSeconds(10));
+
+            // Another terminal changes PDA01 meanwhile: the open dialog reloads it and says so.
+            await using (var other = new ClientContext(_server))
+            {
+                await other.ConnectAsync(PrintStation);
+                var terminal = (await other.Get<ITerminalService>().FindByIdAsync(PDA01, TerminalUtil.EditIncludes))!;
+                terminal.PackagingLabelReport = "Etiqueta Caixa 180";
+                await other.Get<ITerminalService>().SaveAsync(terminal);
+            }
+            cut.WaitForAssertion(() => Assert.Contains("O terminal foi alterado por outro utilizador!", cut.Markup), TimeSpan.FromSeconds(10));
+            cut.WaitForAssertion(() => Assert.Equal("Etiqueta Caixa 180", cut.FindComponents<MudBlazor.MudSelect<string>>()[2].Instance.GetState(x => x.Value)));
+
             var palletReport = cut.FindComponents<MudBlazor.MudSelect<string>>()[0].Instance;
             await cut.InvokeAsync(() => palletReport.ValueChanged.InvokeAsync("Etiqueta Palete Exportação"));
             await cut.InvokeAsync(() => cut.FindAll("button").First(b => b.TextContent.Trim() == "Gravar").Click());
 
             cut.WaitForAssertion(() => Assert.DoesNotContain("Definições do terminal PDA01", cut.Markup), TimeSpan.FromSeconds(10));
             var saved = await context.Get<ITerminalService>().FindByIdAsync(PDA01);
-            Assert.Equal("Etiqueta Palete Exportação", saved!.PalletLabelReport);
+            Assert.Equal(("Etiqueta Palete Exportação", "Etiqueta Caixa 180"), (saved!.PalletLabelReport, saved.PackagingLabelReport));
             cut.WaitForAssertion(() => Assert.Equal("Etiqueta Palete Exportação", cut.Instance.CurrentTerminal!.PalletLabelReport));
         }
 

@@ -215,6 +215,30 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
+        public async Task Job9_a_product_with_no_sales_unit_is_proposed_in_its_base_unit()
+        {
+            var store = _server.App.Services.GetRequiredService<ApiServer.ApiStore>();
+            var productId = Guid.NewGuid();
+            lock (store.Sync)
+            {
+                store.Put(new Product
+                {
+                    Id = productId, Code = "OVSEMUV", Name = "Ovos sem unidade de venda", UOMId = Unit, PurchaseUOMId = Unit,
+                    ProductTypeId = ProductType.PackagedEggId, StockTrackingTypeId = new Guid("57000000-0000-4000-8000-000000000002"),
+                    ProductUoms = [new ProductUom { Id = Guid.NewGuid(), ProductId = productId, UOMId = Unit }],
+                });
+            }
+
+            var document = await NewDocumentAsync(DocumentType.EXId, EXP, null);
+            await using var context = new ClientContext(_server);
+            var cut = Open(context, "EX", document.Barcode!);
+
+            await ScanAsync(context, cut, "OVSEMUV");
+            cut.WaitForAssertion(() => Assert.Contains("Ovos sem unidade de venda", cut.Find(".mud-dialog").TextContent), Wait);
+            cut.WaitForAssertion(() => Assert.Equal(1m, cut.FindComponent<MudNumericField<decimal>>().Instance.GetState(x => x.Value)), Wait);
+        }
+
+        [Fact]
         public async Task Job10_a_product_picked_in_the_search_dialog_is_added_with_the_stock_chosen_in_the_allocation_dialog()
         {
             var document = await NewDocumentAsync(DocumentType.GTId, CF2, EXP);
@@ -288,6 +312,20 @@ namespace Server.Tests.Jobs
 
             var saved = (await ReadAsync(document.Id!.Value))!.DocumentLines.Single();
             Assert.Equal((40m, 40m, pallet.Id), (saved.Quantity, saved.DocumentLineAllocations.Single().Quantity, saved.DocumentLineAllocations.Single().DestinationHandlingUnitId));
+        }
+
+        [Fact]
+        public async Task Job11_a_received_allocation_with_no_lot_yet_opens_in_its_dialog()
+        {
+            var document = await NewDocumentAsync(DocumentType.RMId, null, REC,
+                Line(OVCRU, 10, 0, new DocumentLineAllocation { ProductId = OVCRU, UOMId = Unit, Quantity = 10, DestinationLocationId = REC }));
+            await using var context = new ClientContext(_server);
+            var cut = Open(context, "RM", document.Barcode!);
+
+            await Do(cut, () => cut.Find("div[style*='cursor: pointer']").Click());
+            cut.WaitForAssertion(() => Assert.Equal(10m, cut.FindComponent<MudNumericField<decimal>>().Instance.GetState(x => x.Value)), Wait);
+            await Confirm(cut, "Cancelar");
+            cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-dialog")), Wait);
         }
 
         [Fact]

@@ -194,7 +194,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task A_product_added_from_the_search_is_an_extra_line_that_is_not_saved_and_cancel_cancels()
+        public async Task A_product_added_from_the_search_is_an_extra_line_saved_with_the_shipment_and_cancel_cancels()
         {
             await using var context = new ClientContext(_server);
             var cut = RenderPage<Home>(context);
@@ -216,13 +216,17 @@ namespace Server.Tests.Jobs
             Click(cut, "Sim");
             Click(cut, "OK");
             cut.WaitForAssertion(() => Assert.Contains("Ovos Classe L - Embalagem 6", cut.Markup), Wait);
+            Click(cut, "Gravar");
+            cut.WaitForAssertion(() => Assert.Contains("Documento Atualizado!", cut.Markup), Wait);
+            var extra = Assert.Single((await ReadBackAsync(context, barcode)).OfflineShipmentLines, l => l.ProductId == new Guid("9d000000-0000-4000-8000-000000000002"));
+            Assert.Equal((0m, 1m, 1), (extra.OrderedQuantity, extra.Quantity, extra.OfflineShipmentLineAllocations.Count));
 
             Click(cut, "Cancelar documento");
             Click(cut, "Sim");
             cut.WaitForAssertion(() => Assert.EndsWith("/scan-terminal/offline-shipments", context.Get<NavigationManager>().Uri), Wait);
             var cancelled = await ReadBackAsync(context, barcode);
             Assert.Equal(OfflineShipmentStatusCode.CA, cancelled.OfflineShipmentStatusCode);
-            Assert.Equal(new Guid("9d000000-0000-4000-8000-000000000001"), Assert.Single(cancelled.OfflineShipmentLines).ProductId);
+            Assert.Equal(2, cancelled.OfflineShipmentLines.Count);
         }
     }
 }

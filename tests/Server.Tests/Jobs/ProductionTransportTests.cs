@@ -99,6 +99,22 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
+        public async Task A_run_that_is_not_found_goes_back_to_the_list_and_a_scan_then_feeds_nothing()
+        {
+            await using var context = new ClientContext(_server);
+            var cut = RenderPage<ProductionRunPage>(context, b => b.AddAttribute(1, "Id", Guid.NewGuid()));
+            cut.WaitForAssertion(() => Assert.Contains("Produção não encontrada", cut.Markup), Wait);
+            Assert.EndsWith("/scan-terminal/ProductionRuns", context.Get<NavigationManager>().Uri);
+
+            var errors = new List<object>();
+            context.Renderer.UnhandledSynchronizationException += (_, e) => errors.Add(e.ExceptionObject);
+            await ScanAsync(cut, "056012340000000085");
+            await Task.Delay(500);
+            Assert.Empty(errors);
+            Assert.DoesNotContain("Movimento de entrada", cut.Markup);
+        }
+
+        [Fact]
         public async Task The_head_of_a_queue_in_use_stays_and_a_later_handling_unit_goes_back_whole_without_asking()
         {
             await using var context = new ClientContext(_server);
@@ -147,8 +163,10 @@ namespace Server.Tests.Jobs
                 new() { Id = Guid.NewGuid(), DocumentTypeCode = "EX", Code = "EX Q/1", Barcode = "EXQ000001", Number = 1, Date = DateTime.Today },
             };
             string data = Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(documents, new JsonSerializerOptions(JsonSerializerDefaults.Web))));
-            var parts = data.Chunk(900).Select((chunk, i) => $"mpQR,{i + 1},{(data.Length + 899) / 900}={new string(chunk)}").ToList();
-            Assert.InRange(parts.Count, 2, 9);
+            // Ten parts or more: the part numbers and the total have two digits.
+            var chunks = data.Chunk(data.Length / 10).ToList();
+            var parts = chunks.Select((chunk, i) => $"mpQR,{i + 1},{chunks.Count}={new string(chunk)}").ToList();
+            Assert.InRange(parts.Count, 10, 11);
             var documentService = context.Get<IDocumentService>();
 
             var cut = RenderPage<Transport>(context);
