@@ -8,7 +8,7 @@ using Shared.Interfaces;
 
 namespace Server.Client.Dialogs;
 
-public partial class SelectTerminalDialog : ComponentBase
+public partial class SelectTerminalDialog : ComponentBase, IDisposable
 {
     [CascadingParameter]
     IMudDialogInstance MudDialog { get; set; }
@@ -49,4 +49,7 @@ public partial class SelectTerminalDialog : ComponentBase
     private void OnTerminalChanged(EntitiesChangedEvent<Terminal, Guid> e) => InvokeAsync(RefreshTerminals);
 
     private void Submit() => MudDialog.Close(DialogResult.Ok(selectedTerminal));
+
+    /// <summary>A closed dialog no longer follows terminal changes; the layout opens a new one when it asks again.</summary>
+    public void Dispose() => this.entityEventStore.UnregisterHandler<EntitiesChangedEvent<Terminal, Guid>>(OnTerminalChanged);
 }

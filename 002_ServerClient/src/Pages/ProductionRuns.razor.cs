@@ -13,7 +13,7 @@ using Server.Client.Dialogs;
 namespace Server.Client.Pages;
 
 [Route("/ProductionRuns")]
-public partial class ProductionRuns : ComponentBase {
+public partial class ProductionRuns : ComponentBase, IDisposable {
     /// <summary>
     /// Supplied by an ancestor component; called with true while data loads and false once the page
     /// is ready, so it must be set before initialization runs.
@@ -106,6 +106,14 @@ public partial class ProductionRuns : ComponentBase {
             }));
             builder.CloseComponent();
         }
+    }
+
+
+    /// <summary>
+    /// A page that has been left no longer reloads on run changes.
+    /// </summary>
+    public void Dispose() {
+        this.EntityEventStore.UnregisterHandler<EntityChangedEvent<ProductionRun, Guid>>(this.OnEntityChangedEvent);
     }
 
 }
