@@ -9,7 +9,7 @@ using Shared.Util;
 
 namespace Server.Tests.Client
 {
-    /// <summary>Rules the production and packing jobs rest on, through the real services against the API server stand-in.</summary>
+    /// <summary>Rules that production and packing rest on, through the real services against the API server stand-in.</summary>
     public class StockRulesTests : IClassFixture<ApiServerFixture>
     {
         private static readonly Guid Run101 = new("9a000000-0000-4000-8000-000000000001");

@@ -8,9 +8,9 @@ using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Interfaces;
 
-namespace Server.Tests.Jobs
+namespace Server.Tests.Pages
 {
-    /// <summary>Jobs 5 to 7: the document list of a type, a new document from an order, printing its header; the pages inside the layout, against the API server stand-in.</summary>
+    /// <summary>The document list of a type, a new document from an order, printing its header; the pages inside the layout, against the API server stand-in.</summary>
     public class DocumentListAndNewTests : IClassFixture<ApiServerFixture>
     {
         private static readonly Guid PDA01 = new("7e000000-0000-4000-8000-000000000001");

@@ -13,10 +13,10 @@ using Shared.Common.Entities;
 using Shared.Interfaces;
 using Shared.Util;
 
-namespace Server.Tests.Jobs
+namespace Server.Tests.Pages
 {
     /// <summary>
-    /// Jobs 8 to 15: the document edit page and its dialogs, rendered in the layout as terminal PDA01 against the API
+    /// The document edit page and its dialogs, rendered in the layout as terminal PDA01 against the API
     /// server stand-in. Each test works on its own document (a seed one no other test touches, or one it creates).
     /// </summary>
     public sealed class DocumentEditTests : IClassFixture<ApiServerFixture>, IAsyncLifetime
@@ -118,7 +118,7 @@ namespace Server.Tests.Jobs
         private string[] PrintJobs() => File.Exists(_server.PrintLog) ? File.ReadAllLines(_server.PrintLog) : [];
 
         [Fact]
-        public async Task Job8_the_page_holds_a_lease_while_open_and_another_terminals_lease_gives_a_live_view()
+        public async Task the_page_holds_a_lease_while_open_and_another_terminals_lease_gives_a_live_view()
         {
             var own = await NewDocumentAsync(DocumentType.GTId, CF2, EXP);
             var leases = _other.Get<IDocumentLeaseStore>();
@@ -148,7 +148,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job9_scanned_gs1_label_and_pallet_sscc_become_allocations_with_the_quantity_set_in_the_dialog()
+        public async Task scanned_gs1_label_and_pallet_sscc_become_allocations_with_the_quantity_set_in_the_dialog()
         {
             var document = await NewDocumentAsync(DocumentType.GTId, CF1, CF2);
             await using var context = new ClientContext(_server);
@@ -179,7 +179,7 @@ namespace Server.Tests.Jobs
         [InlineData("NO-SUCH-CODE", "Codigo não encontrado")]
         [InlineData("5601234000122|NOLOT|270115", "Lote não encontrado")]
         [InlineData("L000102", "Codigo não encontrado")]
-        public async Task Job9_a_code_that_matches_nothing_usable_adds_nothing(string code, string message)
+        public async Task a_code_that_matches_nothing_usable_adds_nothing(string code, string message)
         {
             var document = await NewDocumentAsync(DocumentType.GTId, CF1, CF2);
             await using var context = new ClientContext(_server);
@@ -193,7 +193,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job9_a_lot_label_sets_the_lot_and_quantity_of_the_selected_lines_last_allocation_and_the_line_total()
+        public async Task a_lot_label_sets_the_lot_and_quantity_of_the_selected_lines_last_allocation_and_the_line_total()
         {
             var document = await NewDocumentAsync(DocumentType.GTId, CF1, CF2, Line(OVM12, 10, 0,
                 new DocumentLineAllocation { ProductId = OVM12, UOMId = Unit, Quantity = 10, LotId = LotL000101, OriginLocationId = CF1, DestinationLocationId = CF2 }));
@@ -215,7 +215,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job9_a_product_with_no_sales_unit_is_proposed_in_its_base_unit()
+        public async Task a_product_with_no_sales_unit_is_proposed_in_its_base_unit()
         {
             var store = _server.App.Services.GetRequiredService<ApiServer.ApiStore>();
             var productId = Guid.NewGuid();
@@ -239,7 +239,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job10_a_product_picked_in_the_search_dialog_is_added_with_the_stock_chosen_in_the_allocation_dialog()
+        public async Task a_product_picked_in_the_search_dialog_is_added_with_the_stock_chosen_in_the_allocation_dialog()
         {
             var document = await NewDocumentAsync(DocumentType.GTId, CF2, EXP);
             await using var context = new ClientContext(_server);
@@ -277,7 +277,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job11_allocations_are_duplicated_onto_a_new_labelled_pallet_edited_and_deleted_and_an_unordered_line_removed()
+        public async Task allocations_are_duplicated_onto_a_new_labelled_pallet_edited_and_deleted_and_an_unordered_line_removed()
         {
             var pallet = await NewPalletAsync();
             var document = await NewDocumentAsync(DocumentType.RMId, null, REC,
@@ -315,7 +315,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job11_a_received_allocation_with_no_lot_yet_opens_in_its_dialog()
+        public async Task a_received_allocation_with_no_lot_yet_opens_in_its_dialog()
         {
             var document = await NewDocumentAsync(DocumentType.RMId, null, REC,
                 Line(OVCRU, 10, 0, new DocumentLineAllocation { ProductId = OVCRU, UOMId = Unit, Quantity = 10, DestinationLocationId = REC }));
@@ -329,7 +329,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job12_packing_puts_unpacked_allocations_on_a_new_sscc_pallet_and_prints_its_label_again_on_request()
+        public async Task packing_puts_unpacked_allocations_on_a_new_sscc_pallet_and_prints_its_label_again_on_request()
         {
             var document = await NewDocumentAsync(DocumentType.RMId, null, REC,
                 Line(OVCRU, 100, 0, new DocumentLineAllocation { ProductId = OVCRU, UOMId = Unit, Quantity = 100, LotId = await NewLotAsync(), DestinationLocationId = REC }));
@@ -351,7 +351,7 @@ namespace Server.Tests.Jobs
         [InlineData("EX", "Finalizar", DocumentStatus.Finished, true)]
         [InlineData("GT", "Em Trânsito", DocumentStatus.InTransit, true)]
         [InlineData("GT", "Cancelar", DocumentStatus.Canceled, false)]
-        public async Task Job13_closing_actions_save_the_status_print_outgoing_documents_and_go_back(string docType, string action, string status, bool printed)
+        public async Task closing_actions_save_the_status_print_outgoing_documents_and_go_back(string docType, string action, string status, bool printed)
         {
             var document = docType == "EX"
                 ? await NewDocumentAsync(DocumentType.EXId, EXP, null, Line(OVL6, 6, 0,
@@ -374,7 +374,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job14_the_quality_control_checklist_of_a_line_turns_its_indicator_green_when_approved()
+        public async Task the_quality_control_checklist_of_a_line_turns_its_indicator_green_when_approved()
         {
             await using var context = new ClientContext(_server);
             var cut = Open(context, "GT", "GTA000001");
@@ -396,7 +396,7 @@ namespace Server.Tests.Jobs
         }
 
         [Fact]
-        public async Task Job15_a_new_egg_producer_code_is_validated_saved_to_the_supplier_and_offered_in_the_allocation_dialog()
+        public async Task a_new_egg_producer_code_is_validated_saved_to_the_supplier_and_offered_in_the_allocation_dialog()
         {
             await using var context = new ClientContext(_server);
             var cut = Open(context, "RM", "RMC000001");

@@ -10,9 +10,9 @@ using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Interfaces;
 
-namespace Server.Tests.Jobs
+namespace Server.Tests.Pages
 {
-    /// <summary>Jobs 19 to 21: production runs, replenishing and returning handling units, transport; the pages in the layout against the API server stand-in.</summary>
+    /// <summary>Production runs, replenishing and returning handling units, transport; the pages in the layout against the API server stand-in.</summary>
     public class ProductionTransportTests : IClassFixture<ApiServerFixture>
     {
         private static readonly Guid PDA03 = new("7e000000-0000-4000-8000-000000000003");

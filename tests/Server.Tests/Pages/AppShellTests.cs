@@ -11,9 +11,9 @@ using Shared.Common.Filters;
 using Shared.Interfaces;
 using Shared.Util;
 
-namespace Server.Tests.Jobs
+namespace Server.Tests.Pages
 {
-    /// <summary>Jobs 1 to 4: start and connect, terminal settings, home, scanner input; the layout as the app mounts it, against the API server stand-in.</summary>
+    /// <summary>Start and connect, terminal settings, home, scanner input; the layout as the app mounts it, against the API server stand-in.</summary>
     public class AppShellTests : IClassFixture<ApiServerFixture>
     {
         private static readonly Guid PDA01 = new("7e000000-0000-4000-8000-000000000001");

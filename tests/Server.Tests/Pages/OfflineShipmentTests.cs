@@ -10,9 +10,9 @@ using Shared.Common.Enums;
 using Shared.Interfaces;
 using Shared.Util;
 
-namespace Server.Tests.Jobs
+namespace Server.Tests.Pages
 {
-    /// <summary>Jobs 16 to 18: offline shipment list, new offline shipment, editing one; pages in the layout against the API server stand-in.</summary>
+    /// <summary>Offline shipment list, new offline shipment, editing one; pages in the layout against the API server stand-in.</summary>
     public class OfflineShipmentTests : IClassFixture<ApiServerFixture>
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
