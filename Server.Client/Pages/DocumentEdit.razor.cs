@@ -1,6 +1,5 @@
 using CloneExtensions;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
@@ -137,9 +136,9 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             __builder.AddAttribute(11, "Style", "color: white; background:black");
             __builder.OpenElement(12, "div");
             __builder.OpenComponent<MudBlazor.MudButton>(13);
-            __builder.AddComponentParameter(14, "Class", (object)"rounded-0");
-            __builder.AddComponentParameter(15, "onclick", (object)Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(GoBack)));
-            __builder.AddComponentParameter(16, "Style", (object)"width: 48px; height: 48px; min-width:0");
+            __builder.AddComponentParameter(14, "Class", "rounded-0");
+            __builder.AddComponentParameter(15, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(GoBack)));
+            __builder.AddComponentParameter(16, "Style", "width: 48px; height: 48px; min-width:0");
             __builder.AddAttribute(17, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 __builder2.AddMarkupContent(18, "<i class=\"fa-sharp fa-light fa-arrow-left h-6 w-6\"></i> ");
             }
@@ -205,9 +204,9 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             __builder.AddMarkupContent(52, "\r\n\r\n\r\n\r\n\r\n                ");
             __builder.OpenElement(53, "div");
             __builder.OpenComponent<MudBlazor.MudButton>(54);
-            __builder.AddComponentParameter(55, "Class", (object)"rounded-0");
-            __builder.AddComponentParameter(56, "Style", (object)"width: 48px; height: 48px; min-width:0");
-            __builder.AddComponentParameter(57, "OnClick", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnTerminalSettingsClick)));
+            __builder.AddComponentParameter(55, "Class", "rounded-0");
+            __builder.AddComponentParameter(56, "Style", "width: 48px; height: 48px; min-width:0");
+            __builder.AddComponentParameter(57, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnTerminalSettingsClick));
             __builder.AddAttribute(58, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 __builder2.AddMarkupContent(59, "<i class=\"fa-sharp fa-light fa-bars h-6 w-6\"></i> ");
             }
@@ -223,7 +222,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             __builder.AddAttribute(65, "class", "relative d-flex flex-column");
             __builder.OpenElement(66, "div");
             __builder.AddAttribute(67, "class", "w-100 p-2 d-flex align-center justify-center");
-            __builder.AddAttribute(68, "Style", (string)$"color: {MudBlazor.Colors.BlueGray.Lighten4}; background:{MudBlazor.Colors.BlueGray.Darken4}; font-size: 12px");
+            __builder.AddAttribute(68, "Style", $"color: {MudBlazor.Colors.BlueGray.Lighten4}; background:{MudBlazor.Colors.BlueGray.Darken4}; font-size: 12px");
             __builder.OpenElement(69, "span");
             __builder.AddMarkupContent(70, "<i class=\"fa-sharp fa-light fa-tag mr-1\"></i> ");
             __builder.OpenElement(71, "span");
@@ -247,22 +246,22 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
                     __builder.OpenComponent<DocumentLineComponent>(80);
                     // Keyed by its line, so a line's component (and its quality-control mark) stays with it.
                     __builder.SetKey(documentLine);
-                    __builder.AddComponentParameter(81, "OperationType", (object)RuntimeHelpers.TypeCheck<OperationType>(documentModel.DocumentType.OperationType));
-                    __builder.AddComponentParameter(82, "DocumentLine", (object)RuntimeHelpers.TypeCheck<DocumentLineModel>(documentLine));
-                    __builder.AddComponentParameter(83, "OnDocumentLineAllocationDeleted", (object)new Action<DocumentLineModel>(HandleDocumentLineAllocationDeleted));
-                    __builder.AddComponentParameter(84, "OnAddDocumentLineAllocationClick", (object)RuntimeHelpers.TypeCheck<EventCallback<DocumentLineModel>>(
-                        EventCallback.Factory.Create<DocumentLineModel>(this, new Func<DocumentLineModel, Task>(HandleAddDocumentLineAllocationClick))));
-                    __builder.AddComponentParameter(85, "OnDuplicateDocumentLineAllocationClick", (object)RuntimeHelpers.TypeCheck<EventCallback<(DocumentLineModel, DocumentLineAllocationModel)>>(
-                        EventCallback.Factory.Create<(DocumentLineModel, DocumentLineAllocationModel)>(this, new Func<(DocumentLineModel, DocumentLineAllocationModel), Task>(HandleDuplicateDocumentLineAllocationClick))));
-                    __builder.AddComponentParameter(86, "OnEditDocumentLineAllocationClick", (object)RuntimeHelpers.TypeCheck<EventCallback<(DocumentLineModel, DocumentLineAllocationModel)>>(
-                        EventCallback.Factory.Create<(DocumentLineModel, DocumentLineAllocationModel)>(this, new Func<(DocumentLineModel, DocumentLineAllocationModel), Task>(HandleEditDocumentLineAllocationClick))));
+                    __builder.AddComponentParameter(81, "OperationType", documentModel.DocumentType.OperationType);
+                    __builder.AddComponentParameter(82, "DocumentLine", documentLine);
+                    __builder.AddComponentParameter(83, "OnDocumentLineAllocationDeleted", new Action<DocumentLineModel>(HandleDocumentLineAllocationDeleted));
+                    __builder.AddComponentParameter(84, "OnAddDocumentLineAllocationClick",
+                        EventCallback.Factory.Create<DocumentLineModel>(this, new Func<DocumentLineModel, Task>(HandleAddDocumentLineAllocationClick)));
+                    __builder.AddComponentParameter(85, "OnDuplicateDocumentLineAllocationClick",
+                        EventCallback.Factory.Create<(DocumentLineModel, DocumentLineAllocationModel)>(this, new Func<(DocumentLineModel, DocumentLineAllocationModel), Task>(HandleDuplicateDocumentLineAllocationClick)));
+                    __builder.AddComponentParameter(86, "OnEditDocumentLineAllocationClick",
+                        EventCallback.Factory.Create<(DocumentLineModel, DocumentLineAllocationModel)>(this, new Func<(DocumentLineModel, DocumentLineAllocationModel), Task>(HandleEditDocumentLineAllocationClick)));
                     // Selection is compared by reference, so a line counts as selected only while
                     // it is the same object instance.
-                    __builder.AddComponentParameter(87, "IsSelected", (object)RuntimeHelpers.TypeCheck<bool>(ReferenceEquals(selectedLine, documentLine)));
-                    __builder.AddComponentParameter(88, "IsViewMode", (object)RuntimeHelpers.TypeCheck<bool>(isViewMode));
+                    __builder.AddComponentParameter(87, "IsSelected", ReferenceEquals(selectedLine, documentLine));
+                    __builder.AddComponentParameter(88, "IsViewMode", isViewMode);
                     // Each line's click handler captures its own line, so clicking selects exactly
                     // that line.
-                    __builder.AddComponentParameter(89, "onclick", (object)EventCallback.Factory.Create<MouseEventArgs>(this, new Action<MouseEventArgs>(_ => SelectDocumentLine(documentLine))));
+                    __builder.AddComponentParameter(89, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action<MouseEventArgs>(_ => SelectDocumentLine(documentLine))));
                     __builder.CloseComponent();
                 }
             }
@@ -277,27 +276,27 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             if (!isViewMode)
             {
                 __builder.OpenComponent<MudButton>(95);
-                __builder.AddComponentParameter(96, "onclick", (object)EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddProduct)));
-                __builder.AddComponentParameter(97, "Style", (object)"background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
-                __builder.AddComponentParameter(98, "Class", (object)"rounded-0");
+                __builder.AddComponentParameter(96, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddProduct)));
+                __builder.AddComponentParameter(97, "Style", "background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
+                __builder.AddComponentParameter(98, "Class", "rounded-0");
                 __builder.AddAttribute(99, "ChildContent", new RenderFragment(AddProductIcon));
                 __builder.CloseComponent();
                 __builder.AddMarkupContent(101, "\r\n                            ");
                 __builder.OpenComponent<MudButton>(102);
-                __builder.AddComponentParameter(103, "onclick", (object)EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(PackLines)));
-                __builder.AddComponentParameter(104, "Style", (object)"background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
-                __builder.AddComponentParameter(105, "Class", (object)"rounded-0");
+                __builder.AddComponentParameter(103, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(PackLines)));
+                __builder.AddComponentParameter(104, "Style", "background: #4B5563; color: #E5E7EB !important; height: 35px; min-width: 35px");
+                __builder.AddComponentParameter(105, "Class", "rounded-0");
                 __builder.AddAttribute(106, "ChildContent", new RenderFragment(PackLinesIcon));
                 __builder.CloseComponent();
                 __builder.OpenComponent<MudButton>(108);
                 // Delete stays disabled without a selection and for lines with a positive ordered
                 // quantity. Only lines with no ordered quantity can be removed here.
-                __builder.AddComponentParameter(109, "Disabled", (object)RuntimeHelpers.TypeCheck<bool>(selectedLine == null || selectedLine.OrderedQuantity > 0m));
-                __builder.AddComponentParameter(110, "Variant", (object)RuntimeHelpers.TypeCheck<Variant>(Variant.Filled));
-                __builder.AddComponentParameter(111, "Size", (object)RuntimeHelpers.TypeCheck<Size>(Size.Small));
-                __builder.AddComponentParameter(112, "Style", (object)"min-width: 35px; height: 35px; background-color: #a50d0d !important; color: #E5E7EB !important;");
-                __builder.AddComponentParameter(113, "Class", (object)"p-1 ml-3 rounded-0");
-                __builder.AddComponentParameter(114, "onclick", (object)EventCallback.Factory.Create<MouseEventArgs>(this, new Action<MouseEventArgs>(DeleteSelectedLine)));
+                __builder.AddComponentParameter(109, "Disabled", selectedLine == null || selectedLine.OrderedQuantity > 0m);
+                __builder.AddComponentParameter(110, "Variant", Variant.Filled);
+                __builder.AddComponentParameter(111, "Size", Size.Small);
+                __builder.AddComponentParameter(112, "Style", "min-width: 35px; height: 35px; background-color: #a50d0d !important; color: #E5E7EB !important;");
+                __builder.AddComponentParameter(113, "Class", "p-1 ml-3 rounded-0");
+                __builder.AddComponentParameter(114, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action<MouseEventArgs>(DeleteSelectedLine)));
                 __builder.AddAttribute(115, "ChildContent", new RenderFragment(DeleteLineIcon));
                 __builder.CloseComponent();
             }
@@ -305,7 +304,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             __builder.AddMarkupContent(117, "\r\n\r\n\r\n                    ");
             __builder.OpenElement(118, "div");
             __builder.OpenComponent<MudButtonGroup>(119);
-            __builder.AddComponentParameter(120, "Class", (object)"ml-3");
+            __builder.AddComponentParameter(120, "Class", "ml-3");
             __builder.AddAttribute(121, "ChildContent", new RenderFragment(DocumentActionButtons));
             __builder.CloseComponent();
             // The edit action group is added only in edit mode. The document action group above is
@@ -313,7 +312,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
             if (!isViewMode)
             {
                 __builder.OpenComponent<MudButtonGroup>(152);
-                __builder.AddComponentParameter(153, "Class", (object)"ml-3");
+                __builder.AddComponentParameter(153, "Class", "ml-3");
                 __builder.AddAttribute(154, "ChildContent", new RenderFragment(EditActionButtons));
                 __builder.CloseComponent();
             }
