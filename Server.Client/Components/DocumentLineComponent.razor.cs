@@ -35,10 +35,10 @@ public partial class DocumentLineComponent : ComponentBase
 
     /// <summary>
     /// Starts as not passed, so the quality-control indicator shows red until the dialog returns an
-    /// updated model with CanRainy set.
+    /// updated model with IsApproved set.
     /// </summary>
-    private DummyQualityControlModel DummyQualityControlModel { get; set; } = new() { CanRainy = false };
-    private string QualityControlColor => DummyQualityControlModel.CanRainy
+    private DummyQualityControlModel DummyQualityControlModel { get; set; } = new() { IsApproved = false };
+    private string QualityControlColor => DummyQualityControlModel.IsApproved
         ? MudBlazor.Colors.Green.Lighten1
         : MudBlazor.Colors.Red.Darken1;
 
@@ -89,8 +89,8 @@ public partial class DocumentLineComponent : ComponentBase
         // The dialog edits a copy, so only OK's result is taken.
         dialogParameters.Add(x => x.DummyQualityControlModel, DummyQualityControlModel.GetClone());
 
-        var test = await DialogService.ShowAsync<QualityControlDialog>(null, dialogParameters, dialogOptions);
-        var result = await test.Result;
+        var dialog = await DialogService.ShowAsync<QualityControlDialog>(null, dialogParameters, dialogOptions);
+        var result = await dialog.Result;
 
         // A cancelled or closed dialog yields no data, leaving the model unchanged.
         if (result is not null && result.Data is not null)
@@ -108,8 +108,8 @@ public partial class DocumentLineComponent : ComponentBase
         DialogParameters<QuantityDialog> dialogParameters = [];
         dialogParameters.Add(x => x.Quantity, documentLineAllocation.Quantity);
 
-        var test = await DialogService.ShowAsync<QuantityDialog>(null, dialogParameters, dialogOptions);
-        var result = await test.Result;
+        var dialog = await DialogService.ShowAsync<QuantityDialog>(null, dialogParameters, dialogOptions);
+        var result = await dialog.Result;
 
         if (result is not null && result.Data is not null)
         {
@@ -131,8 +131,8 @@ public partial class DocumentLineComponent : ComponentBase
         // replacing it, e.g. 5 plus 3 gives 8.
         dialogParameters.Add(x => x.Quantity, decimal.One);
 
-        var test = await DialogService.ShowAsync<QuantityDialog>(null, dialogParameters, dialogOptions);
-        var result = await test.Result;
+        var dialog = await DialogService.ShowAsync<QuantityDialog>(null, dialogParameters, dialogOptions);
+        var result = await dialog.Result;
 
         if (result is not null && result.Data is not null)
         {

@@ -33,10 +33,10 @@ public class DocumentRFSearchDialog : ComponentBase
     {
         if (_rfDocumentType == null)
         {
-            List<DocumentType> documentTypeOut = await DocumentTypeService.GetAllAsync();
+            List<DocumentType> documentTypes = await DocumentTypeService.GetAllAsync();
             // First throws if no document type has RFCreatorCode. The result is cached in the
             // field, so the type list is fetched only on the first reload.
-            _rfDocumentType = documentTypeOut.First(t => t.Code == Shared.Common.Entities.DocumentType.RFCreatorCode);
+            _rfDocumentType = documentTypes.First(t => t.Code == Shared.Common.Entities.DocumentType.RFCreatorCode);
         }
         string[] includes = {nameof(Document.Supplier)};
 

@@ -13,6 +13,6 @@ namespace Server.Client.Models
         /// <summary>
         /// The overall outcome the document line shows (green when true), beside the five flags.
         /// </summary>
-        public bool CanRainy { get; set; } = false;
+        public bool IsApproved { get; set; } = false;
     }
 }

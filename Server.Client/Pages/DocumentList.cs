@@ -56,8 +56,7 @@ namespace Server.Client.Pages
             // it is absent.
             ChangeLoaderVisibility!(true);
 
-            Task refreshDocumentTypesTask = RefreshDocumentTypes();
-            await Task.WhenAll(refreshDocumentTypesTask);
+            await RefreshDocumentTypes();
 
             await RefreshDocuments();
 
@@ -196,7 +195,7 @@ namespace Server.Client.Pages
             NavigationManager.NavigateTo($"/scan-terminal/Documents/{documentType.Code}/{document.Barcode}");
         }
 
-        private async Task ReadOnlyIntentHandler((KeyboardEventArgs, string) parameters)
+        private async Task HandleBarcodeKeyDown((KeyboardEventArgs, string) parameters)
         {
             // Either the physical key code or the key value may be reported as Enter, so both are
             // checked. Other keys are ignored.

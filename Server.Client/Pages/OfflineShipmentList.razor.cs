@@ -90,7 +90,7 @@ namespace Server.Client.Pages
         private async Task RefreshOpenOfflineShipments()
         {
             // Only documents still in Pda status count as open; newest insert date comes first.
-            var inventoryCountList = (await OfflineShipmentService.GetAllAsync(filter: new OfflineShipmentFilter
+            var loadedOfflineShipments = (await OfflineShipmentService.GetAllAsync(filter: new OfflineShipmentFilter
             {
                 OfflineShipmentStatusCodes = [
                     OfflineShipmentStatusCode.Pda
@@ -100,7 +100,7 @@ namespace Server.Client.Pages
                 .ToList();
             // Each item is cloned so the page works on its own copies rather than on the instances
             // the service returned.
-            offlineShipments = inventoryCountList
+            offlineShipments = loadedOfflineShipments
                 .Select(ObjectExtensions.Clone<OfflineShipmentModel>)
                 .ToList();
         }
@@ -109,7 +109,7 @@ namespace Server.Client.Pages
         {
             // Current and Previous statuses together form the earlier-documents list, also newest
             // first.
-            var inventoryCountList = (await OfflineShipmentService.GetAllAsync(filter: new OfflineShipmentFilter
+            var loadedOfflineShipments = (await OfflineShipmentService.GetAllAsync(filter: new OfflineShipmentFilter
             {
                 OfflineShipmentStatusCodes = [
                     OfflineShipmentStatusCode.Current,
@@ -118,7 +118,7 @@ namespace Server.Client.Pages
             }, include: OfflineShipmentUtil.PdaListIncludes))
                 .OrderByDescending(ics => ics.InsertDate)
                 .ToList();
-            previousOfflineShipments = inventoryCountList
+            previousOfflineShipments = loadedOfflineShipments
                 .Select(ObjectExtensions.Clone<OfflineShipmentModel>)
                 .ToList();
         }
@@ -150,7 +150,7 @@ namespace Server.Client.Pages
         /// </summary>
         private void HandleOfflineShipmentChanged(EntityChangedEvent<OfflineShipment, Guid> e) => _ = RefreshOfflineShipments(true);
 
-        private async Task HandleTextInputAction((KeyboardEventArgs keyboardEvent, string text) args)
+        private async Task HandleBarcodeKeyDown((KeyboardEventArgs keyboardEvent, string text) args)
         {
             // Both Code and Key are checked because scanners and soft keyboards may report Enter
             // in only one of them.

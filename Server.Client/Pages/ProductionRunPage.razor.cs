@@ -302,10 +302,10 @@ public partial class ProductionRunPage : ComponentBase, IDisposable
         };
 
         //handle return movements
-        var returnMovement = replenishments.SelectMany(x => x.Lines).Where(line => line.StockLevel?.HandlingUnit?.HandlingUnitIdentifier == barcodeText).FirstOrDefault();
-        if (returnMovement != null)
+        var returnLine = replenishments.SelectMany(x => x.Lines).Where(line => line.StockLevel?.HandlingUnit?.HandlingUnitIdentifier == barcodeText).FirstOrDefault();
+        if (returnLine != null)
         {
-            return await ReturnReplenishment(returnMovement);
+            return await ReturnReplenishment(returnLine);
         }
         // Any other scan is treated as a new handling unit to feed into the run.
         return await TryLoadLocalProduct(barcodeText);

@@ -74,7 +74,7 @@ public partial class ProductionRuns : ComponentBase, IDisposable {
     }
 
 
-    private async Task SubmitAsync((KeyboardEventArgs, string) parameters) {
+    private async Task HandleBarcodeKeyDown((KeyboardEventArgs, string) parameters) {
         // Checks both Code and Key so Enter is recognised from either property; any other key does
         // nothing.
         if (parameters.Item1.Code == "Enter" || parameters.Item1.Key == "Enter") {
