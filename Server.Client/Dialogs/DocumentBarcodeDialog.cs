@@ -46,13 +46,13 @@ public partial class DocumentBarcodeDialog : ComponentBase, IDisposable
 
             // An already finished document is left unchanged and the dialog stays open for another
             // scan.
-            if (document.DocumentStatus!.Code == "finished")
+            if (document.DocumentStatus!.Code == DocumentStatus.Finished)
             {
                 snackbar.Add("Transporte já concluído", Severity.Warning);
                 return;
             }
 
-            await documentService.SetDocumentStatusAsync(document.Id!.Value, "finished");
+            await documentService.SetDocumentStatusAsync(document.Id!.Value, DocumentStatus.Finished);
 
             snackbar.Add($"Documento lido, transporte concluido", Severity.Success);
             MudDialog.Close();

@@ -88,7 +88,7 @@ namespace Server.Client.Dialogs
                                     }
                                     else
                                     {
-                                        var result = await documentService.ForceCreateAsync(document);
+                                        await documentService.ForceCreateAsync(document);
                                     }
                                 }
                                 else
@@ -102,7 +102,7 @@ namespace Server.Client.Dialogs
                                     }
                                     else
                                     {
-                                        var result = await documentService.ForceCreateAsync(document);
+                                        await documentService.ForceCreateAsync(document);
                                     }
                                 }
                             }

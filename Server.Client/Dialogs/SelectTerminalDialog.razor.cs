@@ -39,8 +39,7 @@ public partial class SelectTerminalDialog : ComponentBase, IDisposable
 
     private async Task RefreshTerminals()
     {
-        var terminalModels = await terminalService.GetByTerminalTypeCodeAsync("handheld");
-        terminals = terminalModels;
+        terminals = await terminalService.GetByTerminalTypeCodeAsync("handheld");
         // Needed because the refresh can also be triggered from the event handler, outside the
         // normal render cycle.
         StateHasChanged();

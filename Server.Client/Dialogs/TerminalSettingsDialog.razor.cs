@@ -115,15 +115,15 @@ namespace Server.Client.Dialogs
                     RefreshPackagingLabelReports(false)
                 );
 
-                EntityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal, Guid>>(_terminalsChangedHandler = async empChanged =>
+                EntityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal, Guid>>(_terminalsChangedHandler = async terminalsChanged =>
                 {
                     // Events carrying this session's SyncId come from this user's own saves and
                     // are ignored, so saving does not trigger a reload or warning here.
-                    if (empChanged.SyncId == LayoutService.SyncId)
+                    if (terminalsChanged.SyncId == LayoutService.SyncId)
                     {
                         return;
                     }
-                    if (!empChanged.Ids.Any(t => t == TerminalId))
+                    if (!terminalsChanged.Ids.Any(t => t == TerminalId))
                     {
                         return;
                     }
@@ -133,7 +133,7 @@ namespace Server.Client.Dialogs
                     {
                         // When another user deletes the terminal, the dialog closes without saving,
                         // since there is no longer a record to update.
-                        if (empChanged.EventType == DbEventType.Deleted)
+                        if (terminalsChanged.EventType == DbEventType.Deleted)
                         {
                             Snackbar.Add("Este terminal foi eliminado por outro utilizador e as suas alterações não serão gravadas!", Severity.Warning);
                             MudDialog.Close();
@@ -433,8 +433,7 @@ namespace Server.Client.Dialogs
                 IsRoot = true
             };
 
-            var locations = await LocationService.GetAllAsync(null, filter);
-            Locations = locations;
+            Locations = await LocationService.GetAllAsync(null, filter);
 
             if (forceRefresh)
             {

@@ -84,10 +84,7 @@ namespace Server.Client.Layout {
                 _ = Task.Run(WaitForStateContext);
             }
             else{
-                if (!isConnected){
-                    isConnected = await ApiClient.TryConnectAsync(true);
-                }
-                _ = isConnected;
+                isConnected = await ApiClient.TryConnectAsync(true);
                 StateHasChanged();
             }
         }
@@ -126,12 +123,12 @@ namespace Server.Client.Layout {
             {
                 // Any failure while starting or connecting is shown to the user and reported as
                 // not connected rather than thrown out of initialization.
-                var dlgResult = await DialogService.ShowMessageBoxAsync("Erro", ex.Message, "OK");
+                await DialogService.ShowMessageBoxAsync("Erro", ex.Message, "OK");
                 return false;
             }
         }
 
-        async Task RunLogic() {
+        async Task CheckVersionAndLoadTerminal() {
             var runtimeVersion = appHelperService.RuntimeVersion;
             var serverVersion = await releaseService.GetServerVersionAsync();
             // Any server version newer than the running client forces a full reload (second
@@ -235,7 +232,7 @@ namespace Server.Client.Layout {
 
         async Task OnConnected()
         {
-            await RunLogic();
+            await CheckVersionAndLoadTerminal();
             await layoutService.SetConnectedAsync(true);
             await InvokeAsync(StateHasChanged);
         }

@@ -77,7 +77,7 @@ public partial class DocumentEdit : ComponentBase, IAsyncDisposable
 
             // A cancelled dialog gives no Product, and then nothing is loaded.
             if (result != null && result.Data != null
-                && (result.Data as ProductModel) is ProductModel product)
+                && result.Data is ProductModel product)
             {
                 await LoadProductAsync(product.Id!.Value);
             }

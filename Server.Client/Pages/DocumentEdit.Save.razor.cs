@@ -85,8 +85,7 @@ public partial class DocumentEdit {
 				return null;
 			}
 
-			var id = await DocumentService.SaveDocumentAsync(document);
-			return id;
+			return await DocumentService.SaveDocumentAsync(document);
 		}
 		catch (Exception ex) {
 			Exception? current = ex;
@@ -193,7 +192,7 @@ public partial class DocumentEdit {
 		if (result?.Data is not DocumentLineAllocation data)
 			return null;
 
-		return result.Data as DocumentLineAllocation;
+		return data;
 	}
 
 	private async Task ShowErrorWithSound(string message) {

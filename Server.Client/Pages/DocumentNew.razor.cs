@@ -44,7 +44,6 @@ public partial class DocumentNew : ComponentBase
     [Inject] private ILotTypeService LotTypeService { get; set; }
     [Inject] private ILotService LotService { get; set; }
     [Inject] private ILocationService LocationService { get; set; }
-    [Inject] private Server.Client.Services.LayoutService layoutService { get; set; }
     [Inject] private IJSRuntime JSRuntime { get; set; }
     [Inject] private Server.Client.Services.LayoutService LayoutService { get; set; }
     [Inject] private IInventoryService InventoryService { get; set; }
@@ -142,7 +141,7 @@ public partial class DocumentNew : ComponentBase
 
             // Every new document starts in the status with code "O"; First throws if that status
             // is missing.
-            openDocumentStatus = DocumentStatuses.First(e => e.Code == "O");
+            openDocumentStatus = DocumentStatuses.First(e => e.Code == DocumentStatus.Open);
 
             var model = new Document
             {
@@ -349,7 +348,7 @@ public partial class DocumentNew : ComponentBase
     {
         try
         {
-            using var _ = layoutService.BeginBusy();
+            using var _ = LayoutService.BeginBusy();
 
             IEnumerable<DocumentReportData> reportDatas = [];
 
@@ -516,7 +515,7 @@ public partial class DocumentNew : ComponentBase
             var sb = new StringBuilder();
             // Every inner exception message is collected so the dialog shows the whole chain, one
             // message per line, not just the outer wrapper.
-            var currentException = e as Exception;
+            Exception? currentException = e;
             while (currentException != null)
             {
                 sb.AppendLine(currentException.Message);

@@ -90,9 +90,7 @@ namespace Server.Client.Pages
                 DocumentTypeId = DocumentType.EXId,
                 DocumentStatusIds = [DocumentStatus.OpenId],
             };
-            var totalItems = await DocumentService.GetCountAsync(documentFilter);
-
-            numEXs = totalItems;
+            numEXs = await DocumentService.GetCountAsync(documentFilter);
         }
 
         /// <summary>
@@ -106,9 +104,7 @@ namespace Server.Client.Pages
                 DocumentTypeId = DocumentType.GTId,
                 DocumentStatusIds = [DocumentStatus.InTransitId],
             };
-            var totalItems = await DocumentService.GetCountAsync(documentFilter);
-
-            numInTransitGTs = totalItems;
+            numInTransitGTs = await DocumentService.GetCountAsync(documentFilter);
         }
 
         private async Task RefreshMSs()
@@ -118,9 +114,7 @@ namespace Server.Client.Pages
                 DocumentTypeId = DocumentType.MSId,
                 DocumentStatusIds = [DocumentStatus.OpenId],
             };
-            var totalItems = await DocumentService.GetCountAsync(documentFilter);
-
-            numMSs = totalItems;
+            numMSs = await DocumentService.GetCountAsync(documentFilter);
         }
 
         private async Task RefreshOEs()
@@ -131,9 +125,7 @@ namespace Server.Client.Pages
             {
                 OfflineShipmentStatusCodes = [Shared.Common.Enums.OfflineShipmentStatusCode.GoodsReceipt],
             };
-            var totalItems = await OfflineShipmentService.GetCountAsync(shipmentFilter);
-
-            numOEs = totalItems;
+            numOEs = await OfflineShipmentService.GetCountAsync(shipmentFilter);
         }
 
         private async Task RefreshOpenGTs()
@@ -143,9 +135,7 @@ namespace Server.Client.Pages
                 DocumentTypeId = DocumentType.GTId,
                 DocumentStatusIds = [DocumentStatus.OpenId],
             };
-            var totalItems = await DocumentService.GetCountAsync(documentFilter);
-
-            numOpenGTs = totalItems;
+            numOpenGTs = await DocumentService.GetCountAsync(documentFilter);
         }
 
         private async Task RefreshPRs()
@@ -167,9 +157,7 @@ namespace Server.Client.Pages
                 DocumentTypeId = DocumentType.RMId,
                 DocumentStatusIds = [DocumentStatus.OpenId],
             };
-            var totalItems = await DocumentService.GetCountAsync(documentFilter);
-
-            numRMs = totalItems;
+            numRMs = await DocumentService.GetCountAsync(documentFilter);
         }
 
     }

@@ -15,7 +15,6 @@ using Shared.Events.Interfaces;
 using Shared.Interfaces;
 using Shared.Util;
 using System.Text;
-using Shared.Common.Enums;
 using CloneExtensions;
 using Server.Client.Components;
 using Server.Client.Services;
@@ -367,8 +366,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
             if (!ValidateLines(offlineShipment))
                 return null;
 
-            var id = await OfflineShipmentService.SaveAsync(offlineShipment);
-            return id;
+            return await OfflineShipmentService.SaveAsync(offlineShipment);
         }
         catch (Exception ex)
         {
@@ -411,9 +409,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
             // The extra-product prompt only appears when some line was ordered. A document with no
             // ordered lines takes new products freely.
             bool hasOrderedLines = offlineShipmentModel.OfflineShipmentLines.Any(l => l.OrderedQuantity > 0);
-            // This uses the non-short-circuit &, but both operands are plain booleans, so the
-            // result is the same as with &&.
-            if (confirm & hasOrderedLines)
+            if (confirm && hasOrderedLines)
             {
                 bool? addExtra = await DialogService.ShowMessageBoxAsync("Adicionar produto extra?",
                         "O produto " + selectedProductModel.Name + " não está reservado para este documento.\n Tem a certeza de que o quer adicionar??",
@@ -920,8 +916,7 @@ public partial class OfflineShipmentEdit : ComponentBase, IAsyncDisposable
             return null;
         }
 
-        string ssccCode = resultSsccCode.Value;
-        return ssccCode;
+        return resultSsccCode.Value;
     }
 
     /// <summary>

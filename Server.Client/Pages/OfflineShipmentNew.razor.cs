@@ -138,8 +138,7 @@ public partial class OfflineShipmentNew : ComponentBase
 
 	private async Task RefreshCarriersAsync()
 	{
-		List<Carrier> carriers = await CarrierService.GetAllAsync();
-		Carriers = carriers;
+		Carriers = await CarrierService.GetAllAsync();
 	}
 
 	private async Task OnConfirmClick()
@@ -165,13 +164,12 @@ public partial class OfflineShipmentNew : ComponentBase
 			using (LayoutService.BeginBusy()) {
 				// Works on a clone so the date and lines added here do not change the model bound
 				// to the page if saving fails.
-				Shared.Common.Entities.OfflineShipment entity = OfflineShipmentModel.GetEntity().GetClone();
-				entity.Date = DateTime.Today;
-				OfflineShipment offlineShipment = entity;
+				OfflineShipment offlineShipment = OfflineShipmentModel.GetEntity().GetClone();
+				offlineShipment.Date = DateTime.Today;
 				if (offlineShipment.OfflineShipmentLines == null)
 					offlineShipment.OfflineShipmentLines = [];
 
-				if (!ValidateHeader(entity)) {
+				if (!ValidateHeader(offlineShipment)) {
 					return null;
 				}
 				if (OriginDocument != null) {

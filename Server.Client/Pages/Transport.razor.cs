@@ -48,7 +48,7 @@ public partial class Transport : ComponentBase {
         var dialog = await this.DialogService.ShowAsync<DocumentBarcodeDialog>(null, [], options);
         // Awaiting the result keeps this handler running until the dialog closes; the result
         // itself is not used.
-        var result = await dialog.Result;
+        await dialog.Result;
     }
 
     private async Task IntegratedScannerModal() {
@@ -59,7 +59,7 @@ public partial class Transport : ComponentBase {
             FullWidth = true
         };
         var dialog = await this.DialogService.ShowAsync<DocumentIntegrationDialog>(null, [], options);
-        var result = await dialog.Result;
+        await dialog.Result;
     }
 
 }
