@@ -136,7 +136,7 @@ namespace Shared.Client.Network
             {
                 return;
             }
-            foreach (Func<Task> handler in handlers.GetInvocationList().Cast<Func<Task>>())
+            foreach (Func<Task> handler in handlers.GetInvocationList())
             {
                 try
                 {

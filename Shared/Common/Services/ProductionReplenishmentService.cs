@@ -63,9 +63,9 @@ namespace Shared.Common.Services
                 }
             }
 
-            foreach (ProductionRunProduct product in productionRun.ProductionRunProducts)
+            foreach (ProductionRunProduct runProduct in productionRun.ProductionRunProducts)
             {
-                Guid? materialId = product.MaterialProductId ?? product.MaterialProduct?.Id;
+                Guid? materialId = runProduct.MaterialProductId ?? runProduct.MaterialProduct?.Id;
                 if (materialId is null)
                 {
                     continue;
@@ -74,14 +74,14 @@ namespace Shared.Common.Services
                 Need? need = needs.FirstOrDefault(n => !n.IsSupply && n.ProductId == materialId);
                 if (need is null)
                 {
-                    need = new Need(materialId.Value, null, isSupply: false, product.MaterialProduct?.Name);
+                    need = new Need(materialId.Value, null, isSupply: false, runProduct.MaterialProduct?.Name);
                     needs.Add(need);
                 }
 
-                need.Model.Quantity += product.MaterialQuantity;
-                if (product.Id is Guid productRunProductId)
+                need.Model.Quantity += runProduct.MaterialQuantity;
+                if (runProduct.Id is Guid productionRunProductId)
                 {
-                    need.Model.ProductionRunProductIds.Add(productRunProductId);
+                    need.Model.ProductionRunProductIds.Add(productionRunProductId);
                 }
             }
 

@@ -10,7 +10,7 @@ namespace Shared.Common.Validators
     /// </summary>
     public partial class EggProducerCodeValidator
     {
-        private const string PropertyName = "EggProducerCode";
+        private const string PropertyName = nameof(Lot.EggProducerCode);
 
         public ValidationResult Validate(string? eggProducerCode, EggProductionSystem? eggProductionSystem = null)
         {
