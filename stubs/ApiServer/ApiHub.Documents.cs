@@ -11,49 +11,49 @@ namespace ApiServer
     {
         public Task<List<DocumentType>> DocumentType_GetAllAsync(string? search, DocumentTypeFilter? filter)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<DocumentType>()
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<DocumentType>()
                 .Where(t => (filter?.IsActive is null || t.IsActive == filter.IsActive) && Matches(search, t.Code, t.Name, t.Description)), null)));
         }
 
         public Task<List<Document>> Document_GetAllAsync(string? search, DocumentFilter? filter, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(FilterDocuments(filter)
+            return Task.FromResult(Locked(() => _store.CopyAll(FilterDocuments(filter)
                 .Where(d => Matches(search, d.Code, d.Barcode, d.CustomerDocumentReference, d.SupplierDocumentReference,
                     _store.Get<Customer>(d.CustomerId)?.Name, _store.Get<Supplier>(d.SupplierId)?.Name))
                 .OrderByDescending(d => d.Date).ThenByDescending(d => d.Number), WithDocumentDefaults(includes))));
         }
 
-        public Task<int> Document_GetCountAsync(DocumentFilter? filter) => Task.FromResult(Read(() => FilterDocuments(filter).Count()));
+        public Task<int> Document_GetCountAsync(DocumentFilter? filter) => Task.FromResult(Locked(() => FilterDocuments(filter).Count()));
 
         public Task<Document?> Document_FindByBarcodeAsync(string barcode, string[]? includes)
         {
             string code = barcode?.Trim() ?? string.Empty;
-            return Task.FromResult(Read(() => _store.Set<Document>()
+            return Task.FromResult(Locked(() => _store.Set<Document>()
                 .FirstOrDefault(d => string.Equals(d.Barcode, code, StringComparison.OrdinalIgnoreCase) || string.Equals(d.Code, code, StringComparison.OrdinalIgnoreCase))
                 is { } document ? _store.Copy(document, WithDocumentDefaults(includes)) : null));
         }
 
         public Task<Document?> Document_FindByIdAsync(Guid id, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.Get<Document>(id) is { } document ? _store.Copy(document, WithDocumentDefaults(includes)) : null));
+            return Task.FromResult(Locked(() => _store.Get<Document>(id) is { } document ? _store.Copy(document, WithDocumentDefaults(includes)) : null));
         }
 
         /// <summary>By line id of the given documents: the quantity other (not canceled) documents' lines deliver against it (OriginDocumentLineId).</summary>
         public Task<Dictionary<Guid, decimal>> Document_GetFulfilledQuantitiesAsync(List<Guid> documentIds)
         {
-            return Task.FromResult(Read(() => FulfilledQuantities(documentIds)));
+            return Task.FromResult(Locked(() => FulfilledQuantities(documentIds)));
         }
 
         public async Task<Guid?> Document_SaveDocumentAsync(Document document)
         {
-            (Guid id, bool created) = Read(() => StoreDocument(document));
+            (Guid id, bool created) = Locked(() => StoreDocument(document));
             await SendDocumentEventsAsync(id, created);
             return id;
         }
 
         public async Task Document_SetDocumentStatusAsync(Guid documentId, string documentStatusCode)
         {
-            Read(() =>
+            Locked(() =>
             {
                 Document document = _store.Get<Document>(documentId) ?? throw new HubException("Documento não encontrado");
                 DocumentStatus status = _store.Set<DocumentStatus>().FirstOrDefault(s => string.Equals(s.Code, documentStatusCode, StringComparison.OrdinalIgnoreCase))
@@ -71,7 +71,7 @@ namespace ApiServer
             var stored = new List<(Guid Id, bool Created)>();
             foreach (Document document in documents ?? [])
             {
-                stored.Add(Read(() => StoreDocument(document)));
+                stored.Add(Locked(() => StoreDocument(document)));
             }
 
             foreach ((Guid id, bool created) in stored)
@@ -82,17 +82,17 @@ namespace ApiServer
             return stored.Count;
         }
 
-        public Task<List<DocumentLease>> DocumentLease_GetActiveAsync() => Task.FromResult(Read(() => _store.CopyAll(_store.Set<DocumentLease>().Where(IsActive), null)));
+        public Task<List<DocumentLease>> DocumentLease_GetActiveAsync() => Task.FromResult(Locked(() => _store.CopyAll(_store.Set<DocumentLease>().Where(IsActive), null)));
 
         public Task<DocumentLease?> DocumentLease_FindByDocumentIdAsync(Guid documentId)
         {
-            return Task.FromResult(Read(() => _store.Set<DocumentLease>().FirstOrDefault(l => l.DocumentId == documentId && IsActive(l)) is { } lease ? _store.Copy(lease, null) : null));
+            return Task.FromResult(Locked(() => _store.Set<DocumentLease>().FirstOrDefault(l => l.DocumentId == documentId && IsActive(l)) is { } lease ? _store.Copy(lease, null) : null));
         }
 
         /// <summary>Null when another terminal holds an unexpired lease on the document; the same terminal takes it again.</summary>
         public async Task<DocumentLease?> DocumentLease_AcquireAsync(Guid documentId, Guid terminalId, TimeSpan duration)
         {
-            DocumentLease? lease = Read(() =>
+            DocumentLease? lease = Locked(() =>
             {
                 DocumentLease? current = _store.Set<DocumentLease>().FirstOrDefault(l => l.DocumentId == documentId && IsActive(l));
                 if (current is not null && current.TerminalId != terminalId)
@@ -124,7 +124,7 @@ namespace ApiServer
         /// <summary>Extends the lease; null when it has expired or is no longer this terminal's.</summary>
         public async Task<DocumentLease?> DocumentLease_RenewAsync(DocumentLease lease, TimeSpan duration)
         {
-            DocumentLease? renewed = Read(() =>
+            DocumentLease? renewed = Locked(() =>
             {
                 DocumentLease? current = _store.Set<DocumentLease>().FirstOrDefault(l => l.DocumentId == lease.DocumentId && IsActive(l));
                 if (current is null || current.TerminalId != lease.TerminalId)
@@ -145,7 +145,7 @@ namespace ApiServer
 
         public async Task DocumentLease_ReleaseAsync(DocumentLease lease)
         {
-            int removed = Read(() => _store.Set<DocumentLease>().RemoveAll(l => l.DocumentId == lease.DocumentId && l.TerminalId == lease.TerminalId));
+            int removed = Locked(() => _store.Set<DocumentLease>().RemoveAll(l => l.DocumentId == lease.DocumentId && l.TerminalId == lease.TerminalId));
             if (removed > 0)
             {
                 await SendEventAsync(Clients.All, new DocumentLeaseChangedEvent { SyncId = SyncId, DocumentId = lease.DocumentId, DocumentLease = null });
@@ -254,7 +254,7 @@ namespace ApiServer
 
         private async Task SendDocumentEventsAsync(Guid id, bool created)
         {
-            Document? entity = Read(() => _store.Get<Document>(id) is { } document ? _store.Copy(document, DocumentUtil.PdaListIncludes) : null);
+            Document? entity = Locked(() => _store.Get<Document>(id) is { } document ? _store.Copy(document, DocumentUtil.PdaListIncludes) : null);
             if (entity is null)
             {
                 return;

@@ -4,32 +4,33 @@ using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Common.ValueObjects;
 using Shared.Events;
+using Shared.Util;
 
 namespace ApiServer
 {
     public partial class ApiHub
     {
-        private static readonly string[] HandlingUnitDefaults = ["HandlingUnitType", "PackSpec"];
-        private static readonly string[] LotDefaults = ["LotType", "Series", "EggProductionSystem"];
+        internal static readonly string[] HandlingUnitDefaults = ["HandlingUnitType", "PackSpec"];
+        internal static readonly string[] LotDefaults = ["LotType", "Series", "EggProductionSystem"];
 
         public Task<List<StockLevel>> Inventory_GetStockLevelsAsync(InventoryFilter filter, bool byHandlingUnit, bool onlyPositive)
         {
-            return Task.FromResult(Read(() => _store.GetStockLevels(filter, byHandlingUnit, onlyPositive)));
+            return Task.FromResult(Locked(() => _store.GetStockLevels(filter, byHandlingUnit, onlyPositive)));
         }
 
         public Task<Dictionary<Guid, decimal>> Inventory_GetCurrentStockForProductsAsync(InventoryFilter filter)
         {
-            return Task.FromResult(Read(() => _store.GetStockByProduct(filter)));
+            return Task.FromResult(Locked(() => _store.GetStockByProduct(filter)));
         }
 
         public Task<List<StockMovement>> Inventory_GetStockHistoryAsync(InventoryFilter filter)
         {
-            return Task.FromResult(Read(() => _store.GetStockHistory(filter)));
+            return Task.FromResult(Locked(() => _store.GetStockHistory(filter)));
         }
 
         public Task<List<Location>> Location_GetAllAsync(string? search, LocationFilter? filter, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<Location>()
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<Location>()
                 .Where(l => (filter?.HasStock is null || l.HasStock == filter.HasStock)
                     && (filter?.ParentId is null || l.ParentId == filter.ParentId)
                     && (filter?.IsRoot is null || (l.ParentId is null) == filter.IsRoot)
@@ -42,7 +43,7 @@ namespace ApiServer
         /// <summary>Lots always come with their type, series and egg production system.</summary>
         public Task<List<Lot>> Lot_GetAllAsync(string? search, LotFilter? filter)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<Lot>()
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<Lot>()
                 .Where(l => (filter?.ProductId is null || l.ProductId == filter.ProductId)
                     && (string.IsNullOrWhiteSpace(filter?.Code) || string.Equals(l.Code, filter.Code.Trim(), StringComparison.OrdinalIgnoreCase))
                     && Matches(search, l.Code, l.SupplierLotCode))
@@ -51,13 +52,13 @@ namespace ApiServer
 
         public Task<Lot?> Lot_FindByIdAsync(Guid id, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.Get<Lot>(id) is { } lot ? _store.Copy(lot, [.. LotDefaults, .. includes ?? []]) : null));
+            return Task.FromResult(Locked(() => _store.Get<Lot>(id) is { } lot ? _store.Copy(lot, [.. LotDefaults, .. includes ?? []]) : null));
         }
 
         /// <summary>Inserts or updates the lot; a new lot without a code gets "L" + the next lot number (6 digits).</summary>
         public Task<Guid> Lot_SaveAsync(Lot lot)
         {
-            return Task.FromResult(Read(() => StoreLot(lot)));
+            return Task.FromResult(Locked(() => StoreLot(lot)));
         }
 
         private Guid StoreLot(Lot lot)
@@ -76,25 +77,25 @@ namespace ApiServer
 
         public Task<List<HandlingUnit>> HandlingUnit_GetByIdsAsync(List<Guid?> ids)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<HandlingUnit>().Where(h => ids.Contains(h.Id)), HandlingUnitDefaults)));
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<HandlingUnit>().Where(h => ids.Contains(h.Id)), HandlingUnitDefaults)));
         }
 
         /// <summary>By label (SSCC or LPN); an SSCC may come with its "00" application identifier.</summary>
         public Task<HandlingUnit?> HandlingUnit_FindByLabelCodeAsync(string labelCode)
         {
             string code = (labelCode ?? string.Empty).Trim().Replace("(00)", string.Empty);
-            if (code.Length == 20 && code.StartsWith("00", StringComparison.Ordinal) && code.All(char.IsAsciiDigit))
+            if (code.Length == Gs1Util.SsccLength + 2 && code.StartsWith("00", StringComparison.Ordinal) && code.All(char.IsAsciiDigit))
             {
                 code = code[2..];
             }
 
-            return Task.FromResult(Read(() => _store.Set<HandlingUnit>().FirstOrDefault(h => string.Equals(h.HandlingUnitIdentifier, code, StringComparison.OrdinalIgnoreCase))
+            return Task.FromResult(Locked(() => _store.Set<HandlingUnit>().FirstOrDefault(h => string.Equals(h.HandlingUnitIdentifier, code, StringComparison.OrdinalIgnoreCase))
                 is { } handlingUnit ? _store.Copy(handlingUnit, HandlingUnitDefaults) : null));
         }
 
         public Task<Guid> HandlingUnit_SaveAsync(HandlingUnit handlingUnit)
         {
-            return Task.FromResult(Read(() =>
+            return Task.FromResult(Locked(() =>
             {
                 HandlingUnit stored = EntityGraph.Clone(handlingUnit);
                 EntityGraph.Flatten(stored);
@@ -108,20 +109,20 @@ namespace ApiServer
         /// <summary>Runs whose status is not "finished".</summary>
         public Task<List<ProductionRun>> ProductionRun_GetUnfinishedAsync(string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<ProductionRun>()
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<ProductionRun>()
                 .Where(r => _store.Get<ProductionRunStatus>(r.ProductionRunStatusId)?.Code != "finished")
                 .OrderBy(r => r.Number), includes)));
         }
 
         public Task<ProductionRun?> ProductionRun_FindByIdAsync(Guid id, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.Get<ProductionRun>(id) is { } run ? _store.Copy(run, includes) : null));
+            return Task.FromResult(Locked(() => _store.Get<ProductionRun>(id) is { } run ? _store.Copy(run, includes) : null));
         }
 
         /// <summary>Moves the stock into the run's egg grader packing-centre location.</summary>
         public async Task ProductionRun_AddReplenishmentAsync(Guid productionRunId, StockLevelReference stockLevel, decimal quantity)
         {
-            Read(() =>
+            Locked(() =>
             {
                 Guid packingCenter = _store.Get<EggGrader>(RunOf(productionRunId).EggGraderId)?.PackingCenterLocationId
                     ?? throw new HubException("A classificadora da produção não tem local de centro de embalagem");
@@ -134,7 +135,7 @@ namespace ApiServer
         /// <summary>Moves the stock (normally at the packing centre) back to <paramref name="locationId"/>.</summary>
         public async Task ProductionRun_ReturnReplenishmentAsync(Guid productionRunId, StockLevelReference stockLevel, decimal quantity, Guid locationId)
         {
-            Read(() =>
+            Locked(() =>
             {
                 RunOf(productionRunId);
                 _store.MoveStock(stockLevel, quantity, locationId, productionRunId);

@@ -12,7 +12,7 @@ namespace ApiServer
     {
         public Task<PagedResult<Customer>> Customer_GetPaginatedAsync(int page, int pageSize, string? search, CustomerFilter? filter, string[]? includeProperties)
         {
-            return Task.FromResult(Read(() =>
+            return Task.FromResult(Locked(() =>
             {
                 HashSet<Guid?> pending = filter?.HasPendingOrders is null ? [] : PendingOrders(DocumentType.ECId).Select(d => d.CustomerId).ToHashSet();
                 IEnumerable<Customer> customers = _store.Set<Customer>()
@@ -25,7 +25,7 @@ namespace ApiServer
 
         public Task<PagedResult<Supplier>> Supplier_GetPaginatedAsync(int page, int pageSize, string? search, SupplierFilter? filter, string[]? includeProperties)
         {
-            return Task.FromResult(Read(() =>
+            return Task.FromResult(Locked(() =>
             {
                 HashSet<Guid?> pending = filter?.HasPendingRequests is null ? [] : PendingOrders(DocumentType.RFId).Select(d => d.SupplierId).ToHashSet();
                 IEnumerable<Supplier> suppliers = _store.Set<Supplier>()
@@ -40,13 +40,13 @@ namespace ApiServer
 
         public Task<Supplier?> Supplier_FindByIdAsync(Guid id, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.Get<Supplier>(id) is { } supplier ? _store.Copy(supplier, includes) : null));
+            return Task.FromResult(Locked(() => _store.Get<Supplier>(id) is { } supplier ? _store.Copy(supplier, includes) : null));
         }
 
         /// <summary>Inserts or updates the supplier with its product types and egg producer sites.</summary>
         public async Task<Guid> Supplier_SaveAsync(Supplier supplier)
         {
-            (Guid id, bool created) = Read(() =>
+            (Guid id, bool created) = Locked(() =>
             {
                 Supplier stored = EntityGraph.Clone(supplier);
                 EntityGraph.Flatten(stored);
@@ -73,7 +73,7 @@ namespace ApiServer
 
         public Task<PagedResult<Product>> Product_GetPaginatedAsync(int page, int pageSize, string? search, ProductFilter? filter, string[]? includeProperties)
         {
-            return Task.FromResult(Read(() =>
+            return Task.FromResult(Locked(() =>
             {
                 IEnumerable<Product> products = _store.Set<Product>()
                     .Where(p => (filter?.ExcludedIds is null || !filter.ExcludedIds.Contains(p.Id!.Value))
@@ -88,7 +88,7 @@ namespace ApiServer
 
         public Task<Product?> Product_FindByIdAsync(Guid id, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.Get<Product>(id) is { } product ? _store.Copy(product, includes) : null));
+            return Task.FromResult(Locked(() => _store.Get<Product>(id) is { } product ? _store.Copy(product, includes) : null));
         }
 
         /// <summary>The product one of whose packagings has this GTIN (compared as 14 digits).</summary>
@@ -122,13 +122,13 @@ namespace ApiServer
 
         public Task<Terminal?> Terminal_FindByIdAsync(Guid id, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.Get<Terminal>(id) is { } terminal ? _store.Copy(terminal, includes) : null));
+            return Task.FromResult(Locked(() => _store.Get<Terminal>(id) is { } terminal ? _store.Copy(terminal, includes) : null));
         }
 
         /// <summary>Terminals of the type, with their type and location.</summary>
         public Task<List<Terminal>> Terminal_GetByTerminalTypeCodeAsync(string terminalTypeCode)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<Terminal>()
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<Terminal>()
                 .Where(t => string.Equals(_store.Get<TerminalType>(t.TerminalTypeId)?.Code, terminalTypeCode, StringComparison.OrdinalIgnoreCase))
                 .OrderBy(t => t.Code, StringComparer.Ordinal), ["TerminalType", "Location"])));
         }
@@ -136,7 +136,7 @@ namespace ApiServer
         /// <summary>Saves the terminal with its document template rules and label printers.</summary>
         public async Task Terminal_UpdateAsync(Terminal terminal, string? reason)
         {
-            Guid id = Read(() =>
+            Guid id = Locked(() =>
             {
                 Terminal stored = EntityGraph.Clone(terminal);
                 EntityGraph.Flatten(stored);
@@ -157,7 +157,7 @@ namespace ApiServer
 
         public Task<List<TerminalPrinter>> TerminalPrinter_GetAllAsync(string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<TerminalPrinter>(), includes)));
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<TerminalPrinter>(), includes)));
         }
 
         private static bool SameGtin(string? a, string? b)
@@ -168,7 +168,7 @@ namespace ApiServer
         /// <summary>The first matching product with what a document line needs (<see cref="ProductUtil.MinimalIncludes"/>).</summary>
         private Task<Product?> FindProductAsync(Func<Product, bool> predicate)
         {
-            return Task.FromResult(Read(() => _store.Set<Product>().FirstOrDefault(predicate) is { } product ? _store.Copy(product, ProductUtil.MinimalIncludes) : null));
+            return Task.FromResult(Locked(() => _store.Set<Product>().FirstOrDefault(predicate) is { } product ? _store.Copy(product, ProductUtil.MinimalIncludes) : null));
         }
 
         /// <summary>Confirmed orders of the type with a line not yet fully delivered.</summary>

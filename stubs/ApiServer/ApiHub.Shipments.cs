@@ -2,6 +2,7 @@
 using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Events;
+using Shared.Util;
 
 namespace ApiServer
 {
@@ -9,24 +10,24 @@ namespace ApiServer
     {
         public Task<List<OfflineShipment>> OfflineShipment_GetAllAsync(string? search, OfflineShipmentFilter? filter, string[]? include)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(FilterShipments(filter)
+            return Task.FromResult(Locked(() => _store.CopyAll(FilterShipments(filter)
                 .Where(s => Matches(search, s.Code, s.Barcode, s.CustomerDocumentReference, _store.Get<Customer>(s.CustomerId)?.Name))
                 .OrderByDescending(s => s.InsertDate), include)));
         }
 
-        public Task<int> OfflineShipment_GetCountAsync(OfflineShipmentFilter? filter) => Task.FromResult(Read(() => FilterShipments(filter).Count()));
+        public Task<int> OfflineShipment_GetCountAsync(OfflineShipmentFilter? filter) => Task.FromResult(Locked(() => FilterShipments(filter).Count()));
 
         public Task<OfflineShipment?> OfflineShipment_FindByBarcodeAsync(string barcode, string[]? includes)
         {
             string code = barcode?.Trim() ?? string.Empty;
-            return Task.FromResult(Read(() => _store.Set<OfflineShipment>()
+            return Task.FromResult(Locked(() => _store.Set<OfflineShipment>()
                 .FirstOrDefault(s => string.Equals(s.Barcode, code, StringComparison.OrdinalIgnoreCase) || string.Equals(s.Code, code, StringComparison.OrdinalIgnoreCase))
                 is { } shipment ? _store.Copy(shipment, includes) : null));
         }
 
         public Task<OfflineShipment?> OfflineShipment_FindByIdAsync(Guid id, string[]? includes)
         {
-            return Task.FromResult(Read(() => _store.Get<OfflineShipment>(id) is { } shipment ? _store.Copy(shipment, includes) : null));
+            return Task.FromResult(Locked(() => _store.Get<OfflineShipment>(id) is { } shipment ? _store.Copy(shipment, includes) : null));
         }
 
         /// <summary>
@@ -35,7 +36,7 @@ namespace ApiServer
         /// </summary>
         public async Task<Guid> OfflineShipment_SaveAsync(OfflineShipment offlineShipment)
         {
-            (Guid id, bool created) = Read(() =>
+            (Guid id, bool created) = Locked(() =>
             {
                 OfflineShipment shipment = EntityGraph.Clone(offlineShipment);
                 EntityGraph.Flatten(shipment);
@@ -74,7 +75,7 @@ namespace ApiServer
             await SendEventAsync(Clients.All, new EntityChangedEvent<OfflineShipment, Guid> { SyncId = SyncId, Id = id, EventType = created ? DbEventType.Created : DbEventType.Updated });
             if (!created)
             {
-                OfflineShipment entity = Read(() => _store.Copy(_store.Get<OfflineShipment>(id)!, ["Customer", "OriginLocation"]));
+                OfflineShipment entity = Locked(() => _store.Copy(_store.Get<OfflineShipment>(id)!, OfflineShipmentUtil.PdaListIncludes));
                 await SendEventAsync(Clients.All, new EntityUpdatedEvent<OfflineShipment, Guid> { SyncId = SyncId, Entity = entity });
             }
 

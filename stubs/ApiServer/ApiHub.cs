@@ -60,18 +60,19 @@ namespace ApiServer
             return clients.SendAsync("OnEvent", EventKeys.Of(typeof(TEvent)), JsonSerializer.Serialize(evt, HubJson.Options));
         }
 
-        private T Read<T>(Func<T> read)
+        /// <summary>Runs a read or a change of the store under its lock.</summary>
+        private T Locked<T>(Func<T> action)
         {
             lock (_store.Sync)
             {
-                return read();
+                return action();
             }
         }
 
         private List<T> All<T>()
             where T : class
         {
-            return Read(() => _store.CopyAll(_store.Set<T>(), null));
+            return Locked(() => _store.CopyAll(_store.Set<T>(), null));
         }
 
         private static bool Contains(string? value, string? search)
@@ -105,11 +106,11 @@ namespace ApiServer
 
         public Task<List<HandlingUnitType>> HandlingUnitType_GetAllAsync() => Task.FromResult(All<HandlingUnitType>());
 
-        public Task<Company> Company_GetAsync() => Task.FromResult(Read(() => _store.Copy(_store.Set<Company>().First(), null)));
+        public Task<Company> Company_GetAsync() => Task.FromResult(Locked(() => _store.Copy(_store.Set<Company>().First(), null)));
 
         public Task<List<ReportFile>> ReportFile_GetByTypeIdAsync(string typeId)
         {
-            return Task.FromResult(Read(() => _store.CopyAll(_store.Set<ReportFile>().Where(r => string.Equals(r.ReportFileTypeId, typeId, StringComparison.OrdinalIgnoreCase)), null)));
+            return Task.FromResult(Locked(() => _store.CopyAll(_store.Set<ReportFile>().Where(r => string.Equals(r.ReportFileTypeId, typeId, StringComparison.OrdinalIgnoreCase)), null)));
         }
 
         public Task<string> Release_GetServerVersionAsync() => Task.FromResult("1.0.0");
@@ -126,9 +127,9 @@ namespace ApiServer
             return Task.CompletedTask;
         }
 
-        public Task<long> SequenceCounter_GetNextSsccNumberAsync() => Task.FromResult(Read(() => _store.Next("sscc")));
+        public Task<long> SequenceCounter_GetNextSsccNumberAsync() => Task.FromResult(Locked(() => _store.Next("sscc")));
 
-        public Task<long> SequenceCounter_GetNextLpnNumberAsync() => Task.FromResult(Read(() => _store.Next("lpn")));
+        public Task<long> SequenceCounter_GetNextLpnNumberAsync() => Task.FromResult(Locked(() => _store.Next("lpn")));
 
         public Task<bool> PrintServer_PrintDocumentAsync(Guid printerTerminalId, Guid documentId, string printer, Guid? reportFileId, int numCopies)
         {

@@ -99,8 +99,8 @@ namespace ApiServer
                 {
                     Product = productCopy,
                     ProductPackaging = packaging,
-                    Lot = lot is null ? null : Copy(lot, ["LotType", "Series", "EggProductionSystem"]),
-                    HandlingUnit = handlingUnit is null ? null : Copy(handlingUnit, ["HandlingUnitType", "PackSpec"]),
+                    Lot = lot is null ? null : Copy(lot, ApiHub.LotDefaults),
+                    HandlingUnit = handlingUnit is null ? null : Copy(handlingUnit, ApiHub.HandlingUnitDefaults),
                     Location = Copy(location, ["Parent"]),
                     UOM = productCopy.UOM,
                     Quantity = quantity,

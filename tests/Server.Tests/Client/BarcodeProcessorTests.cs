@@ -38,7 +38,7 @@ namespace Server.Tests.Client
             var processor = await ProcessorAsync();
 
             var known = await processor.ProcessOutgoing("056012340000000016");
-            var unknownSscc = Gs1Util.CreateSscc(0, "5601234", 99999);
+            var unknownSscc = Gs1Util.CreateSscc(Gs1Util.SsccExtensionDigit, "5601234", 99999);
             var unknown = await processor.ProcessOutgoing("00" + unknownSscc);
 
             Assert.Equal(BarcodeType.HandlingUnit, known.BarcodeType);

@@ -2,6 +2,7 @@ using Bunit;
 using Server.Client.Layout;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using ApiServer;
 using Shared.Client.Interfaces;
 
 namespace Server.Tests.Harness
@@ -17,7 +18,7 @@ namespace Server.Tests.Harness
             Server = server;
             JSInterop.Mode = JSRuntimeMode.Loose;
             global::Server.Client.Program.AddServices(Services);
-            Services.AddSingleton<NavigationManager>(new ServerNavigationManager(new Uri(server.Url, "/scan-terminal/").ToString()));
+            Services.AddSingleton<NavigationManager>(new ServerNavigationManager(new Uri(server.Url, ApiServerApp.BasePath + "/").ToString()));
         }
 
         public ApiServerFixture Server { get; }

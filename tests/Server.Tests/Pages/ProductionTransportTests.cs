@@ -144,7 +144,7 @@ namespace Server.Tests.Pages
             await ScanAsync(cut, "GTB000001");
             cut.WaitForAssertion(() => Assert.DoesNotContain("Leia o código de barras do documento", cut.Markup), Wait);
             var document = await context.Get<IDocumentService>().FindByBarcodeAsync("GTB000001", [nameof(Document.DocumentStatus)]);
-            Assert.Equal("finished", document!.DocumentStatus!.Code);
+            Assert.Equal(DocumentStatus.Finished, document!.DocumentStatus!.Code);
 
             cut.FindAll("button").First(b => b.TextContent.Contains("Concluir transporte")).Click();
             cut.WaitForAssertion(() => Assert.Contains("Leia o código de barras do documento", cut.Markup), Wait);
