@@ -96,11 +96,11 @@ public partial class OfflineShipmentLineAllocationDetailDialog : ComponentBase
         var options = new DialogOptions { Position = DialogPosition.TopCenter };
         var parameters = new DialogParameters<NewEggProducerCodeDialog> { { x => x.EggProductionSystem, eggProductionSystem } };
 
-        var eventDetailsReference = await DialogService.ShowAsync<NewEggProducerCodeDialog>(null, parameters, options);
-        var data = await eventDetailsReference.Result;
+        var dialog = await DialogService.ShowAsync<NewEggProducerCodeDialog>(null, parameters, options);
+        var result = await dialog.Result;
         // A cancelled dialog or a non-string result gives null, so callers treat null as "no code
         // created".
-        return data?.Data as string;
+        return result?.Data as string;
     }
     #endregion CRIAÇÃO DE NOVA ENTIDADE RELACIONADA
 

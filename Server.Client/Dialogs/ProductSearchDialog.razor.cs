@@ -63,7 +63,7 @@ public partial class ProductSearchDialog : ComponentBase
         // MudTable pages count from zero and the service from one, so table page 0 requests page
         // 1.
         var result = await ProductService.GetPaginatedAsync(state.Page + 1, state.PageSize,
-            _searchTerm, productFilter, [$"{nameof(Product.UOM)}"]);
+            _searchTerm, productFilter, [nameof(Product.UOM)]);
 
         // Fetch stock for these products
         var productIds = result.Items.Select(p => p.Id.Value).ToList();
@@ -75,7 +75,7 @@ public partial class ProductSearchDialog : ComponentBase
         };
         var productStocks = await InventoryService.GetCurrentStockForProductsAsync(inventoryFilter);
 
-        var data = new TableData<ProductModel>()
+        return new TableData<ProductModel>()
         {
             TotalItems = result.TotalItems,
             Items = result.Items.Select(p =>
@@ -86,7 +86,6 @@ public partial class ProductSearchDialog : ComponentBase
                 return model;
             })
         };
-        return data;
     }
 
     private void Submit() => MudDialog.Close(DialogResult.Ok(selectedProduct));
