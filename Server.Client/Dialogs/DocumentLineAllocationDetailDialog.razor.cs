@@ -78,7 +78,7 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
 
         RegisterTextInputHandler?.Invoke(HandleTextInputAsync);
 
-        var handlingUnitType = await HandlingUnitTypeService.GetAllAsync();
+        await HandlingUnitTypeService.GetAllAsync();
         _company = await CompanyService.GetAsync();
         DocumentLineAllocationModel = new DocumentLineAllocationModel(DocumentLineAllocation);
 
@@ -173,7 +173,7 @@ public partial class DocumentLineAllocationDetailDialog : ComponentBase
         }
     }
 
-    protected async Task OnEggProducerCodeRefreshClickedAsync()
+    protected async Task OnNewEggProducerCodeClickedAsync()
     {
         StateHasChanged();
 

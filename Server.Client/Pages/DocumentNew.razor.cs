@@ -443,12 +443,9 @@ public partial class DocumentNew : ComponentBase
             var document = CloneFactory.GetClone(DocumentModel.GetEntity());
             document.Date = DateTime.Today;
 
-            // Create a reference for later use
-            var originDocument = document;
-
             // A null line collection is replaced with an empty list so source lines can be added
             // below.
-            if (originDocument.DocumentLines == null) originDocument.DocumentLines = [];
+            if (document.DocumentLines == null) document.DocumentLines = [];
 
             // This validation is run here because it needs to only run once,
             if (!ValidateHeader(document)) return null;
@@ -458,7 +455,7 @@ public partial class DocumentNew : ComponentBase
                 // Get full document
                 var orderDocument = await DocumentService.FindByIdAsync(OriginDocument.Id!.Value, DocumentUtil.DocumentIncludes);
 
-                originDocument = orderDocument ?? throw new Exception("Documento origem nao encontrado");
+                var originDocument = orderDocument ?? throw new Exception("Documento origem nao encontrado");
 
                 var fulfilledQuantities = new Dictionary<Guid, decimal>();
 
